@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Checks ship-unlock challenges and maps each challenge type to its text and progress counter.
+/// </summary>
+public class Challenges : MonoBehaviour
+{
+    public List<ShipSkin> unlockedShips;
+
+    public Challenges()
+    {
+    }
+
+    private void Awake()
+    {
+        // Registered in Awake so that other scripts' Start can reach it. The field name is spelled
+        // this way.
+        The.challanges = this;
+    }
+
+    private void Start()
+    {
+        // The list is created in Start, so the check methods need Start to have run first.
+        this.unlockedShips = new List<ShipSkin>();
+    }
+
+    public void CheckGameOverChallanges()
+    {
+        // Challenges are not checked before the tutorial is completed.
+        if (!Var.tutorialCompleted)
+        {
+            return;
+        }
+        foreach (ShipSkin current in The.gameLogic.shipSkins)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Unlocks every ship not yet bought whose days-in-a-row requirement is met, then shows the
+    /// unlock UI once if any ship was added.
+    /// </summary>
+    public void CheckPlaysDaysCompleteChallenges()
+    {
+        if (!Var.tutorialCompleted)
+        {
+            return;
+        }
+        foreach (ShipSkin current in The.gameLogic.shipSkins)
+        {
+            if (!Var.boughtShips.Contains(current.name) && current.challengeType == ChallengeType.PlayDaysInARow && Var.daysInARow >= current.challengeValue)
+            {
+                The.guiControl.shopMenu.UnlockSkin(current);
+                The.guiControl.mainScreen.shopExclamationMark.SetActive(true);
+                // The list is never cleared here, so earlier unlocks stay in it between calls.
+                this.unlockedShips.Add(current);
+            }
+        }
+        if (this.unlockedShips.Count > 0)
+        {
+            The.guiControl.ShowUnlockedBoat();
+            The.guiControl.ShowCallengeComplete();
+        }
+    }
+
+    /// <summary>
+    /// Builds the text shown for a challenge. Types without a case keep "Free", and None gives an
+    /// empty string.
+    /// </summary>
+    public static string GetDescription(ChallengeType type, double val)
+    {
+        string str = "Free";
+        switch (type)
+        {
+            case ChallengeType.Wins:
+                str = string.Concat("赢得", val, "场比赛");
+                break;
+            case ChallengeType.TotalFlips:
+                str = string.Concat("做", val, "个翻转");
+                break;
+            case ChallengeType.CoinsTotal:
+                str = string.Concat("获得", val, "枚硬币");
+                break;
+            case ChallengeType.CoinsOnTrack:
+                str = string.Concat("在赛道上收集", val, "枚硬币");
+                break;
+            case ChallengeType.CoinsFromFlips:
+                str = string.Concat("从翻转中获得", val, "枚硬币");
+                break;
+            case ChallengeType.DoubleFlips:
+                str = string.Concat("做", val, "次翻转");
+                break;
+            case ChallengeType.TripleFlips:
+                str = string.Concat("做", val, "次三次翻转");
+                break;
+            case ChallengeType.Jumps:
+                str = string.Concat("做", val, "次跳跃");
+                break;
+            case ChallengeType.WaveJumps:
+                str = string.Concat("在波浪上跳跃", val, "次");
+                break;
+            case ChallengeType.RampJumps:
+                str = string.Concat("在坡道上跳跃", val, "次");
+                break;
+            case ChallengeType.OvertakeOpponents:
+                str = string.Concat("累积超过", val, "个玩家");
+                break;
+            case ChallengeType.BumpOpponents:
+                str = string.Concat("累积撞击", val, "个玩家");
+                break;
+            case ChallengeType.CollectXLuckyFinds:
+                str = string.Concat("收集", val, "个幸运发现");
+                break;
+            case ChallengeType.Instagram:
+                str = "Follow us on Instagram to unlock this ship!";
+                break;
+            case ChallengeType.Facebook:
+                str = "Like us on Facebook to unlock this ship!";
+                break;
+            case ChallengeType.Twitter:
+                str = "Follow us on Twitter to unlock this ship!";
+                break;
+            case ChallengeType.None:
+                str = string.Empty;
+                break;
+            case ChallengeType.PlayDaysInARow:
+                // The only text that also shows the current day streak.
+                str = string.Concat(new object[] { "连续玩游戏", val, "天.\n累积天数: ", Var.daysInARow });
+                break;
+            case ChallengeType.GetCrownsXTimes:
+                str = string.Concat("获得", val, "次冠军");
+                break;
+            case ChallengeType.ReachFinishXTimes:
+                str = string.Concat("到达终点线", val, "次");
+                break;
+            case ChallengeType.CrashOutXTimes:
+                str = string.Concat("翻船", val, "次");
+                break;
+        }
+        return str;
+    }
+
+    /// <summary>
+    /// Returns the current counter for a type. PlayDaysInARow and types without a case report 0.
+    /// </summary>
+    public static double GetProgress(ChallengeType type)
+    {
+        switch (type)
+        {
+            case ChallengeType.Wins:
+                return Var.timesWon;
+            case ChallengeType.TotalFlips:
+                return Var.flipCount;
+            case ChallengeType.CoinsTotal:
+                return Var.coinsEarned;
+            case ChallengeType.CoinsOnTrack:
+                return Var.coinsCollectedOnTrack;
+            case ChallengeType.CoinsFromFlips:
+                return Var.coinsFromFlips;
+            case ChallengeType.DoubleFlips:
+                return Var.doubleFlips;
+            case ChallengeType.TripleFlips:
+                return Var.tripleFlips;
+            case ChallengeType.Jumps:
+                return Var.jumps;
+            case ChallengeType.WaveJumps:
+                return Var.waveJumps;
+            case ChallengeType.RampJumps:
+                return Var.rampJumps;
+            case ChallengeType.OvertakeOpponents:
+                return Var.overtakes;
+            case ChallengeType.BumpOpponents:
+                return Var.timesBumpedOppenent;
+            case ChallengeType.CollectXLuckyFinds:
+                return Var.luckyFindCount;
+            case ChallengeType.PlayDaysInARow:
+                return 0;
+            case ChallengeType.GetCrownsXTimes:
+                return Var.crownRecievedTimes;
+            case ChallengeType.ReachFinishXTimes:
+                return Var.timesFinished;
+            case ChallengeType.CrashOutXTimes:
+                return Var.timesCrashed;
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// Zeroes every progress counter. daysInARow is not among them, and neither is a ship that was
+    /// already bought.
+    /// </summary>
+    public static void ResetChallenges()
+    {
+        Var.crownRecievedTimes = 0;
+        Var.secondCurrencyRecievedDaily = 0;
+        Var.flipCount = 0;
+        Var.timesWon = 0;
+        Var.timesFinished = 0;
+        Var.timesCrashed = 0;
+        Var.coinsEarned = 0;
+        Var.coinsCollectedOnTrack = 0;
+        Var.coinsFromFlips = 0;
+        Var.doubleFlips = 0;
+        Var.tripleFlips = 0;
+        Var.jumps = 0;
+        Var.waveJumps = 0;
+        Var.rampJumps = 0;
+        Var.overtakes = 0;
+        Var.timesBumpedOppenent = 0;
+        Var.luckyFindCount = 0;
+    }
+}

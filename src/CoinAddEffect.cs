@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CoinAddEffect : GameEffect
+{
+    public Animator anim;
+
+    public WorldToCanvasRect worldToCanvasRect;
+
+    public Text text;
+
+    public CoinAddEffect()
+    {
+    }
+
+    public void FixedUpdate()
+    {
+        // Keeps the popup tracking the player on screen.
+        this.worldToCanvasRect.vectorTarget = The.player.transform.position;
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs in edit mode too, so fading previews in the editor.
+/// </summary>
+[ExecuteInEditMode]
+public class UI3DModel : MonoBehaviour
+{
+    public CanvasGroup[] canvasGroups;
+    public MeshRenderer[] renderers;
+
+    /// <summary>
+    /// Multiplies every group alpha into one visibility value; for example 0.5 × 0.5 gives 0.25.
+    /// </summary>
+    private void LateUpdate()
+    {
+        if (canvasGroups != null && canvasGroups.Length > 0)
+        {
+            var finalMultiplier = 1f;
+            foreach (var group in canvasGroups)
+            {
+                if (group != null)
+                    finalMultiplier *= group.alpha;
+            }
+
+            foreach (var rend in renderers)
+            {
+                if (rend != null)
+                {
+                    // A new Material is built on every renderer each frame, so the faded value is
+                    // not written into the shared asset.
+                    var mat = new Material(rend.sharedMaterial);
+                    mat.SetFloat("_Visibility", finalMultiplier);
+                    rend.sharedMaterial = mat;
+                }
+            }
+        }
+    }
+}
