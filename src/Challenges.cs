@@ -35,6 +35,15 @@ public class Challenges : MonoBehaviour
         }
         foreach (ShipSkin current in The.gameLogic.shipSkins)
         {
+            // A boat whose challenge is a counter unlocks once that counter reaches its value; the
+            // popups for the list are shown when the coins are collected (GuiControl.ResetGame).
+            // Days in a row is checked at the start of a day, and social boats unlock by following.
+            if (!Var.boughtShips.Contains(current.name) && current.challengeType != ChallengeType.None && current.challengeType != ChallengeType.PlayDaysInARow && current.challengeType != ChallengeType.Facebook && current.challengeType != ChallengeType.Instagram && current.challengeType != ChallengeType.Twitter && GetProgress(current.challengeType) >= current.challengeValue)
+            {
+                The.guiControl.shopMenu.UnlockSkin(current);
+                The.guiControl.mainScreen.shopExclamationMark.SetActive(true);
+                this.unlockedShips.Add(current);
+            }
         }
     }
 

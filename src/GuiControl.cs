@@ -530,7 +530,7 @@ public class GuiControl : MonoBehaviour
 				// length. Example: start 0, length 1000, z 250 gives 0.25. During the tutorial the
 				// length is shortened by 15 so the bar fills before the actual end. The result is
 				// clamped to 0..1.
-				float anchoredSliderPos = Mathf.Clamp01((The.player.transform.position.z - Var.levelDistanceStart) / (Var.levelCompleteDistance + distToAdjust));
+				float anchoredSliderPos = Mathf.Clamp01((The.player.transform.position.z - Var.levelDistanceStart) / (float)(Var.levelCompleteDistance + distToAdjust));
 				// The slider's right edge runs from -fillWidth (empty) to 0 (full).
 				distanceSlider.offsetMax = new Vector2(Mathf.Lerp(-distanceFillArea.rect.width, 0f, anchoredSliderPos), 0f);
 				if (prevPlayerPosition != The.player.racePosition)
@@ -1262,7 +1262,7 @@ public class GuiControl : MonoBehaviour
 				// interstitial weight bucket. Example: z = 300 on a 1000 track gives 0.3, which
 				// falls in the 20–40 bucket. Reaching 1 or more only adds the 100 bucket on a
 				// finished race; otherwise the 0–20 value set as the default stays.
-				float distanceChance = The.player.transform.position.z / Var.levelCompleteDistance;
+				float distanceChance = The.player.transform.position.z / (float)Var.levelCompleteDistance;
 				int interstitialGain = Var.interstitialGain0to20;
 				if (distanceChance < 0.2f) {
 					interstitialGain = Var.interstitialGain0to20;

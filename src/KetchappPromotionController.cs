@@ -1,21 +1,21 @@
 using UnityEngine;
-using Ketchapp;
+using Telbetor;
 using Heyzap;
 
-public class KetchappPromotionController : KetchappCallbackBehaviour
+public class KetchappPromotionController : TelbetorCallbackBehaviour
 {
-    public override void OnGDPRResult(KetchappPromo.OnGDPRResultArgs args)
+    public override void OnGDPRResult(TelbetorPromo.OnGDPRResultArgs args)
     {
         Debug.Log("KetchappPromotionController > OnGDPRResult: " + args.HasBeenAccepted);
         // The consent is saved before ads start so the choice persists.
-        Var.ketchappGdprOptIn = args.HasBeenAccepted;
+        Var.telbetorGdprOptIn = args.HasBeenAccepted;
         Var.SaveData();
 
         // Ads start once, after the first consent result, passing that consent along.
         if (Var.adsInit == false)
         {
             Debug.Log("KetchappPromotionController > OnGDPRResult: adsinit");
-            HeyzapAds.SetGdprConsent(Var.ketchappGdprOptIn);
+            HeyzapAds.SetGdprConsent(Var.telbetorGdprOptIn);
             Ads.StartAds();
             Var.adsInit = true;
         }
@@ -23,19 +23,19 @@ public class KetchappPromotionController : KetchappCallbackBehaviour
                
     }
 
-    public override void OnPromotionLoadResult(KetchappPromo.OnPromotionResultArgs args)
+    public override void OnPromotionLoadResult(TelbetorPromo.OnPromotionResultArgs args)
     {
 
         switch (args.PromotionResult)
         {
 
-            case KetchappPromo.OnPromotionResultArgs.PromotionResultEnum.SUCCESS:
-            case KetchappPromo.OnPromotionResultArgs.PromotionResultEnum.ALREADY_OPENED:
+            case TelbetorPromo.OnPromotionResultArgs.PromotionResultEnum.SUCCESS:
+            case TelbetorPromo.OnPromotionResultArgs.PromotionResultEnum.ALREADY_OPENED:
 
                 // A shown or already open promotion pauses the game until OnPromotionClosed resets
                 // the time scale.
                 Time.timeScale = 0;
-                The.guiControl.ketchappFade.SetActive(true);
+                The.guiControl.telbetorFade.SetActive(true);
                 break;
 
         }
@@ -44,7 +44,7 @@ public class KetchappPromotionController : KetchappCallbackBehaviour
     public override void OnPromotionClosed()
     {
         Time.timeScale = 1;
-        The.guiControl.ketchappFade.SetActive(false);
+        The.guiControl.telbetorFade.SetActive(false);
     }
 
 

@@ -107,7 +107,7 @@ public class MissionObjectUI : MonoBehaviour {
 		}
 
 		// The all-complete effect only plays outside the main menu.
-		if (The.gameLogic.gameState != GameLogic.GameState.MainMenu) {
+		if (The.gameLogic.gameState != GameState.MainMenu) {
 			CheckAllComplete();
 		}
 	}

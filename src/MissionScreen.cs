@@ -104,7 +104,7 @@ public class MissionScreen : MenuScreen {
 		The.guiControl.RefreshCurrency();
 		The.guiControl.HideProgressBar();
 		The.guiControl.UnhideCurrency();
-		if (The.gameLogic.gameState == GameLogic.GameState.MainMenu) {
+		if (The.gameLogic.gameState == GameState.MainMenu) {
 			backButton.gameObject.SetActive(needsBack);
 			closeButton.gameObject.SetActive(true);
 			HardRefresh();
@@ -134,7 +134,7 @@ public class MissionScreen : MenuScreen {
 		if (incrementTimerCoroutine != null) {
 			StopCoroutine(incrementTimerCoroutine);
 		}
-		if (The.gameLogic.gameState == GameLogic.GameState.MainMenu)
+		if (The.gameLogic.gameState == GameState.MainMenu)
 			The.guiControl.UnhideProgressBar();
 	}
 

@@ -223,7 +223,7 @@ public class OfferPopup : MenuScreen {
 		// value after a 1 s delay, over 1.2 s.
 		Var.totalScore += rewardAmount;
 		LeanTween.delayedCall(1f, delegate () {
-			LeanTween.value(gameObject, (float val) => { target.text = (Math.GetNumberWithSuffix(val, shortened: false, suffix: Var.suffixSize)); }, Var.totalScore - rewardAmount, Var.totalScore, 1.2f).setEaseOutQuad();
+			LeanTween.value(gameObject, (float val) => { target.text = (Math.GetNumberWithSuffix(val, shortened: false, suffix: Var.suffixSize)); }, (float)(Var.totalScore - rewardAmount), (float)Var.totalScore, 1.2f).setEaseOutQuad();
 
 		});
 		Var.SaveData();

@@ -601,7 +601,7 @@ public class Pawn : MonoBehaviour
 		// The distance bonus grows from 0 to distanceBoostMax over levelCompleteDistance, counted
 		// from boostCancelDistance; a trackSide hit by the player resets that start point, which
 		// drops the bonus back to 0.
-		var percent = Mathf.Clamp01((transform.position.z - boostCancelDistance) / Var.levelCompleteDistance);
+		var percent = Mathf.Clamp01((transform.position.z - boostCancelDistance) / (float)Var.levelCompleteDistance);
 		var bonusSpeed = Mathf.Lerp(0, distanceBoostMax, percent);
 		// For example, at speed 7 and halfway along, the force is 7 * (6 + 1.25) + perfectBoost =
 		// 50.75 + perfectBoost.
@@ -1021,7 +1021,7 @@ public class Pawn : MonoBehaviour
 			// track the boat is on.
 			if (collision.transform.parent.GetComponent<Obstacle>() && collision.transform.parent.GetComponent<Obstacle>().dir != Obstacle.pushDir.defaultDir)
 			{
-				if (collision.transform.parent.GetComponent<Obstacle>().dir == Obstacle.pushDir.negativeDir)
+				if (collision.transform.parent.GetComponent<Obstacle>().dir == Obstacle.pushDir.left)
 				{
 					force = Vector3.Normalize(new Vector3(0, 0, -3) + new Vector3(-3, 0, 0));
 				}

@@ -139,7 +139,7 @@ public class PlayerControl : Pawn
 							// -75. If normalSpeed equals fastSpeed, the division yields NaN or
 							// infinity.
 							float spinTorque = -Mathf.Lerp(0f, 75f, (speed - normalSpeed) / (fastSpeed - normalSpeed));
-							BoatPower[] powers = currentSkin.powers;
+							var powers = currentSkin.powers;
 							foreach (BoatPower boatPower in powers)
 							{
 								if (boatPower.type == BoatPower.Type.SpinSpeed)
@@ -659,7 +659,7 @@ public class PlayerControl : Pawn
 	public void AddCoins(double amount)
 	{
 		double coins = amount * Var.GetEarningsMultiplier(Var.earningLevel);
-		BoatPower[] powers = currentSkin.powers;
+		var powers = currentSkin.powers;
 		foreach (BoatPower boatPower in powers)
 		{
 			if (boatPower.type == BoatPower.Type.Coins)

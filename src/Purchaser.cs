@@ -393,7 +393,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
 
             AnalyticsEvent.IAPTransaction("buyDucky", (float)args.purchasedProduct.metadata.localizedPrice, args.purchasedProduct.definition.id);
 
-            if(MenuScreen.activeScreen == MenuScreen.GetByName("DuckyPopup"))
+            if(MenuScreen.activeScreen == MenuScreen.GetByName("SpecialBoatPopup"))
                 The.guiControl.specialBoatPopup.CompletePurchase();
 
             if (The.guiControl.storeMenu.open)

@@ -370,7 +370,7 @@ public class StoreCard : MonoBehaviour
                 }
             }
 
-            if (data.skin.powers != null && data.skin.powers.Count > 0 && data.skin.powers[index: 0].type != Power.Type.None)
+            if (data.skin.powers != null && data.skin.powers.Count > 0 && data.skin.powers[index: 0].type != BoatPower.Type.None)
             {
                 powerDescription.gameObject.SetActive(true);
                 powerDescription.SetPower(newPower: data.skin.powers[index: 0]);
@@ -418,7 +418,7 @@ public class StoreCard : MonoBehaviour
             case ButtonType.Normal:
             {
                 // Falls back to a fixed label when the store has no localized price yet.
-                var p = The.purchaser.GetPrice(productId: data.purchaseIdAndroid);
+                var p = The.purchaser.GetPrice(productID: data.purchaseIdAndroid);
                 if (p == null || p.Trim() == string.Empty)
                 {
                     p = "购买";
@@ -473,16 +473,16 @@ public class StoreCard : MonoBehaviour
                     // Boats not flagged for real-money purchase get no action from this button.
                     if (data.skin.buyForRealCurrency)
                     {
-                        The.purchaser.BuyBoat(boatId: purchaseIdAndroid, coins: data.coins, data.gems, buttonHolder);
+                        The.purchaser.BuyBoat(boatID: purchaseIdAndroid, bonusCoins: data.coins, data.gems, buttonHolder);
                     }
                 }
                 else if (data.removeAds)
                 {
-                    The.purchaser.BuyRemoveAds(coins: data.coins, data.gems, buttonHolder);
+                    The.purchaser.BuyRemoveAds(bonusCoins: data.coins, data.gems, buttonHolder);
                 }
                 else if (data.consumable)
                 {
-                    The.purchaser.BuyConsumable(itemId: purchaseIdAndroid, coins: data.coins, data.gems, parent: buttonHolder);
+                    The.purchaser.BuyConsumable(consumableID: purchaseIdAndroid, bonusCoins: data.coins, data.gems, gemSource: buttonHolder);
                 }
 
                 break;
@@ -552,7 +552,7 @@ public class StoreCard : MonoBehaviour
         // Without a connection an error is shown and no reward is given.
         if (!The.guiControl.CheckInternetConnection())
         {
-            The.purchaser.ShowError(error: "Could not connect");
+            The.purchaser.ShowError(errorMessage: "Could not connect");
 
             return;
         }

@@ -63,7 +63,7 @@ public class UIShipSkin : MonoBehaviour
         }
         foreach (var power in skin.powers)
         {
-            if (power.type == BoatPowerType.NONE) continue;
+            if (power.type == BoatPower.Type.None) continue;
             var powerObj = Instantiate<PowerDescription>(powerDescTemplate, powerDescriptionHolder);
             powerObj.transform.localPosition = Vector3.zero;
             powerObj.transform.localScale = Vector3.one;
