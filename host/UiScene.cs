@@ -42,11 +42,11 @@ public static class UiScene
 		gui.backgroundFadeAnimator = backgroundFade.gameObject.AddComponent<Animator>();
 
 		// Screens, in the order the scene lists them (all start hidden: SetupMenuScreens hides them).
-		MainMenu mainScreen = BuildMainScreen(root, gui);
+		BuildMainScreen(root, gui);
 		BuildInGame(root);
 		BuildGameOver(root, gui);
-		StoreScreen store = BuildStore(root, skins);
-		ShopMenu shop = BuildShop(root, gui, store);
+		StoreScreen store = BuildStore(root, gui, skins);
+		BuildShop(root, gui, store);
 		BuildMissionScreen(root, gui);
 		BuildOptions(root, gui);
 		BuildLuckyFind(root);
@@ -209,6 +209,8 @@ public static class UiScene
 		tutorialComplete.gameObject.AddComponent<CanvasGroup>();
 		gui.gameOverTutorialHolder = tutorialComplete.gameObject;
 		Label("TutDesc", tutorialComplete, "Tutorial complete");
+		foreach (Transform holder in description)
+			holder.gameObject.SetActive(false);
 
 		// The collect buttons: double for an ad, collect, remove ads, gems for an ad, try a boat, buy a
 		// boat, the special boat and gems for a follow; ShowGameOver shows one of the offers.
@@ -272,13 +274,12 @@ public static class UiScene
 
 	// ------------------------------------------------------------------ store
 
-	static StoreScreen BuildStore(Transform root, ShipSkin[] skins)
+	static StoreScreen BuildStore(Transform root, GuiControl gui, ShipSkin[] skins)
 	{
 		StoreScreen screen = MakeScreen<StoreScreen>("Store", root, true, true);
 		Transform t = screen.transform;
 		MenuStartPaths(t);
 		screen.title = Label("Title", t, "Store");
-		GuiControl gui = root.GetComponent<GuiControl>();
 		Btn("StoreBackButton", t, gui.CloseShopButton);
 
 		RectTransform view = Rect("ScrollView", t);
@@ -661,8 +662,8 @@ public static class UiScene
 
 		screen.sensitivityText = Label("SensitivityText", contents, "Sensitivity");
 		Slider sensitivity = Ui<Slider>("SensitivitySlider", contents);
-		sensitivity.minValue = 1000f;
-		sensitivity.maxValue = 6000f;
+		sensitivity.minValue = 500f;
+		sensitivity.maxValue = 10000f;
 		sensitivity.SetValueWithoutNotify(Var.controlSensitivity);
 		sensitivity.onValueChanged.AddListener(screen.SetSensitivity);
 		screen.sensitivitySlider = sensitivity;
@@ -817,7 +818,9 @@ public static class UiScene
 
 	static void BuildOfferPopup(Transform root)
 	{
-		OfferPopup screen = MakeScreen<OfferPopup>("OfferPopup", root, false, false);
+		// It replaces the screen it is opened over (ShowGemOffer sets that screen as its previousMenu and
+		// Back reopens it); out of the menu order, so the back button closes it.
+		OfferPopup screen = MakeScreen<OfferPopup>("OfferPopup", root, true, false);
 		Transform t = screen.transform;
 		MenuStartPaths(t);
 		CanvasGroup contents = Ui<CanvasGroup>("OfferContents", t);
@@ -1021,7 +1024,7 @@ public static class UiScene
 		gui.screenFlash = flash;
 		gui.screenFlashCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.2f, 1f), new Keyframe(1f, 0f));
 
-		GameObject levelUp = Group("LevelUpEffect", root);
+		GameObject levelUp = Group("GuiLevelUpEffect", root);
 		gui.levelUpEffect = EffectOn(levelUp, 1f);
 		levelUp.SetActive(false);
 

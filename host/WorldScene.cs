@@ -71,6 +71,10 @@ public static class WorldScene
 		BuildCamera();
 
 		BuildEffects();
+		GameCamera gameCamera = UnityEngine.Object.FindObjectOfType<GameCamera>();
+		gameCamera.levelUpEffect = levelUpEffect;
+		gameCamera.challengeCompleteEffect = challengeEffect;
+		gameCamera.finishlineEffect = finishEffect;
 		BuildItems();
 		BuildObstacleModels();
 		BuildRamps();
@@ -789,16 +793,16 @@ public static class WorldScene
 
 		track.normalLevels = new levelData[]
 		{
-			Level("Lagoon", 20, pieces.envShore, new TrackScript[] { pieces.flat, pieces.coins, pieces.wave, pieces.rampSmall, pieces.buoys, pieces.obstacleLeft, pieces.obstacleRight },
+			Level("Lagoon", 26, pieces.envShore, new TrackScript[] { pieces.flat, pieces.coins, pieces.wave, pieces.rampSmall, pieces.buoys, pieces.obstacleLeft, pieces.obstacleRight },
 				new Color(0.25f, 0.55f, 1f), new Color(0.75f, 0.9f, 1f), new Color(0.1f, 0.55f, 0.9f), dock, clouds, skins),
-			Level("Harbor", 24, pieces.envHarbor, new TrackScript[] { pieces.flat, pieces.coins, pieces.wave, pieces.doubleWave, pieces.rampSmall, pieces.rampBig, pieces.buoys, pieces.obstacleLeft, pieces.obstacleRight },
+			Level("Harbor", 28, pieces.envHarbor, new TrackScript[] { pieces.flat, pieces.coins, pieces.wave, pieces.doubleWave, pieces.rampSmall, pieces.rampBig, pieces.buoys, pieces.obstacleLeft, pieces.obstacleRight },
 				new Color(0.35f, 0.5f, 0.8f), new Color(0.85f, 0.88f, 0.95f), new Color(0.15f, 0.4f, 0.6f), dock, clouds, skins),
-			Level("Sunset", 28, pieces.envSunset, new TrackScript[] { pieces.coins, pieces.wave, pieces.doubleWave, pieces.rampBig, pieces.coinRamp, pieces.buoys, pieces.obstacleLeft, pieces.obstacleRight, pieces.obstacleMiddle },
+			Level("Sunset", 30, pieces.envSunset, new TrackScript[] { pieces.coins, pieces.wave, pieces.doubleWave, pieces.rampBig, pieces.coinRamp, pieces.buoys, pieces.obstacleLeft, pieces.obstacleRight, pieces.obstacleMiddle },
 				new Color(0.95f, 0.45f, 0.3f), new Color(1f, 0.8f, 0.5f), new Color(0.3f, 0.3f, 0.6f), dock, clouds, skins),
 		};
 		track.bonusLevels = new levelData[]
 		{
-			Level("BonusBay", 16, pieces.envShore, new TrackScript[] { pieces.coins, pieces.coinRamp, pieces.rampBig, pieces.wave },
+			Level("BonusBay", 24, pieces.envShore, new TrackScript[] { pieces.coins, pieces.coinRamp, pieces.rampBig, pieces.wave },
 				new Color(0.55f, 0.3f, 0.9f), new Color(0.95f, 0.75f, 1f), new Color(0.2f, 0.75f, 0.8f), dock, clouds, skins),
 		};
 
@@ -883,42 +887,47 @@ public static class WorldScene
 		SpawnRandomObjectsButOne gap = p.buoys.gameObject.AddComponent<SpawnRandomObjectsButOne>();
 		gap.prefabList = new List<GameObject>
 		{
-			ObstacleSpot(p.buoys.transform, buoyModel, new Vector3(-5.25f, 0f, 14f), Obstacle.pushDir.defaultDir),
-			ObstacleSpot(p.buoys.transform, smallBuoyModel, new Vector3(-1.75f, 0f, 14f), Obstacle.pushDir.defaultDir),
-			ObstacleSpot(p.buoys.transform, barrelModel, new Vector3(1.75f, 0f, 14f), Obstacle.pushDir.defaultDir),
-			ObstacleSpot(p.buoys.transform, buoyModel, new Vector3(5.25f, 0f, 14f), Obstacle.pushDir.defaultDir),
+			ObstacleSpot(p.buoys.transform, buoyModel, new Vector3(-5.25f, 0f, 14f), Obstacle.pushDir.right),
+			ObstacleSpot(p.buoys.transform, smallBuoyModel, new Vector3(-2.25f, 0f, 14f), Obstacle.pushDir.defaultDir),
+			ObstacleSpot(p.buoys.transform, barrelModel, new Vector3(2.25f, 0f, 14f), Obstacle.pushDir.defaultDir),
+			ObstacleSpot(p.buoys.transform, buoyModel, new Vector3(5.25f, 0f, 14f), Obstacle.pushDir.left),
 		};
 
 		p.obstacleLeft = WaterPiece("WaterPiece_ObstacleLeft", TrackScript.pieceType.Obstacle, 0);
-		Rock(p.obstacleLeft.transform, new Vector3(-3.5f, 0f, 14f), new Vector3(7f, 3f, 3f));
+		// Rocks stand beside the middle of the track: a boat going straight passes, one steering into
+		// them crashes.
+		Rock(p.obstacleLeft.transform, new Vector3(-4.5f, 0f, 14f), new Vector3(5f, 3f, 3f));
 		CoinLine(p.obstacleLeft.transform, 3.5f, 8f, 20f, 4);
 
 		p.obstacleRight = WaterPiece("WaterPiece_ObstacleRight", TrackScript.pieceType.Obstacle, 0);
-		Rock(p.obstacleRight.transform, new Vector3(3.5f, 0f, 14f), new Vector3(7f, 3f, 3f));
+		Rock(p.obstacleRight.transform, new Vector3(4.5f, 0f, 14f), new Vector3(5f, 3f, 3f));
 		CoinLine(p.obstacleRight.transform, -3.5f, 8f, 20f, 4);
 
 		p.obstacleMiddle = WaterPiece("WaterPiece_ObstacleMiddle", TrackScript.pieceType.Obstacle, 0);
-		Rock(p.obstacleMiddle.transform, new Vector3(0f, 0f, 14f), new Vector3(6f, 3f, 3f));
+		// A rock in the middle behind a ramp: going straight jumps it.
+		RampSpot(p.obstacleMiddle, RampSpawner.Type.Small, new Vector3(0f, -0.3f, 2f), 20f);
+		Rock(p.obstacleMiddle.transform, new Vector3(0f, 0f, 18f), new Vector3(6f, 3f, 3f));
 
 		p.finish = WaterPiece("WaterPiece_Finishline", TrackScript.pieceType.Finishline, 0);
 		FinishGate(p.finish.transform, 14f);
-		LuckyBoxes(p.finish);
+		// Before the line, so a box is collected while the race is still on.
+		LuckyBoxes(p.finish, 6f);
 
 		// The tutorial's own pieces (GenerateTrack places them when the tutorial is not completed):
 		// coins lead to the free side of each buoy line, two waves to flip over, a rock to miss.
 		p.tutorialCoinsL = WaterPiece("Tutorial_CoinsL", TrackScript.pieceType.Jump, 0);
 		CoinLine(p.tutorialCoinsL.transform, 4f, 6f, 26f, 6);
 		p.tutorialLeft = WaterPiece("Tutorial_ObstacleLeft", TrackScript.pieceType.Obstacle, 0);
-		ObstacleSpot(p.tutorialLeft.transform, buoyModel, new Vector3(-5.5f, 0f, 10f), Obstacle.pushDir.defaultDir);
-		ObstacleSpot(p.tutorialLeft.transform, buoyModel, new Vector3(-3f, 0f, 10f), Obstacle.pushDir.defaultDir);
-		ObstacleSpot(p.tutorialLeft.transform, buoyModel, new Vector3(-0.5f, 0f, 10f), Obstacle.pushDir.defaultDir);
+		ObstacleSpot(p.tutorialLeft.transform, buoyModel, new Vector3(-5.5f, 0f, 10f), Obstacle.pushDir.right);
+		ObstacleSpot(p.tutorialLeft.transform, buoyModel, new Vector3(-3f, 0f, 10f), Obstacle.pushDir.right);
+		ObstacleSpot(p.tutorialLeft.transform, buoyModel, new Vector3(-0.5f, 0f, 10f), Obstacle.pushDir.right);
 		CoinLine(p.tutorialLeft.transform, 4f, 2f, 20f, 5);
 		p.tutorialCoinsR = WaterPiece("Tutorial_CoinsR", TrackScript.pieceType.Jump, 0);
 		CoinLine(p.tutorialCoinsR.transform, -4f, 6f, 26f, 6);
 		p.tutorialRight = WaterPiece("Tutorial_ObstacleRight", TrackScript.pieceType.Obstacle, 0);
-		ObstacleSpot(p.tutorialRight.transform, buoyModel, new Vector3(5.5f, 0f, 2f), Obstacle.pushDir.defaultDir);
-		ObstacleSpot(p.tutorialRight.transform, buoyModel, new Vector3(3f, 0f, 2f), Obstacle.pushDir.defaultDir);
-		ObstacleSpot(p.tutorialRight.transform, buoyModel, new Vector3(0.5f, 0f, 2f), Obstacle.pushDir.defaultDir);
+		ObstacleSpot(p.tutorialRight.transform, buoyModel, new Vector3(5.5f, 0f, 2f), Obstacle.pushDir.left);
+		ObstacleSpot(p.tutorialRight.transform, buoyModel, new Vector3(3f, 0f, 2f), Obstacle.pushDir.left);
+		ObstacleSpot(p.tutorialRight.transform, buoyModel, new Vector3(0.5f, 0f, 2f), Obstacle.pushDir.left);
 		CoinLine(p.tutorialRight.transform, -4f, 2f, 20f, 5);
 		p.tutorialJump = WaterPiece("Tutorial_Wave", TrackScript.pieceType.Jump, 0);
 		Wave(p.tutorialJump, 8f, 2.6f);
@@ -927,7 +936,8 @@ public static class WorldScene
 		p.tutorialRamps = WaterPiece("Tutorial_Ramps", TrackScript.pieceType.Jump, 0);
 		RampSpot(p.tutorialRamps, RampSpawner.Type.Small, new Vector3(0f, -0.3f, 8f), 20f);
 		p.tutorialObstacle = WaterPiece("Tutorial_Obstacle", TrackScript.pieceType.Obstacle, 0);
-		Rock(p.tutorialObstacle.transform, new Vector3(0f, 0f, 14f), new Vector3(8f, 3f, 3f));
+		Rock(p.tutorialObstacle.transform, new Vector3(4.5f, 0f, 14f), new Vector3(5f, 3f, 3f));
+		CoinLine(p.tutorialObstacle.transform, -2f, 6f, 22f, 5);
 
 		p.envShore = EnvironmentPiece("Env_Shore", new Color(0.9f, 0.85f, 0.6f), new Color(0.2f, 0.6f, 0.25f));
 		p.envHarbor = EnvironmentPiece("Env_Harbor", new Color(0.55f, 0.55f, 0.55f), new Color(0.7f, 0.3f, 0.25f));
@@ -1037,13 +1047,13 @@ public static class WorldScene
 	}
 
 	/// <summary> Boxes a lucky-find run may show on this piece (TrackScript hides all, then shows one). </summary>
-	static void LuckyBoxes(TrackScript piece)
+	static void LuckyBoxes(TrackScript piece, float z = 20f)
 	{
 		float[] xs = { -2f, 0f, 2f };
 		piece.mysteryBoxes = new MysteryBox[xs.Length];
 		for (int i = 0; i < xs.Length; i++)
 		{
-			GameObject spot = Node("LuckyBox", piece.transform, new Vector3(xs[i], 0.5f, 20f));
+			GameObject spot = Node("LuckyBox", piece.transform, new Vector3(xs[i], 0.5f, z));
 			MysteryBox box = spot.AddComponent<MysteryBox>();
 			box.boxObject = luckyBoxModel;
 			box.radius = 2.5f;

@@ -82,6 +82,13 @@ namespace UnityEngine
 					t.localPosition = pos;
 					t.localRotation = rot;
 				}
+				else if (src.m_Parent != null)
+				{
+					// A clone of a child object, made without a parent, stays where the original is in the world.
+					t.localPosition = src.position;
+					t.localRotation = src.rotation;
+					t.localScale = src.lossyScale;
+				}
 			}
 			finally
 			{

@@ -86,7 +86,6 @@ namespace UnityEngine
 					DestroyNow(go, true);
 			s_PendingDestroys.RemoveAll(p => p.Key.m_Destroyed);
 			s_ActiveScene = name;
-			Time.s_LevelLoadTime = Time.s_Time;
 			s_LoadingList.Clear();
 			s_Loading = true;
 			try

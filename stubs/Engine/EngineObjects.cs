@@ -610,6 +610,18 @@ namespace UnityEngine
 			{
 				string[] lines = stack.Split('\n');
 				text += "\n  " + lines[0].Trim();
+				if (lines[0].Contains(" UnityEngine."))
+				{
+					// Thrown inside the engine: the caller in the game says more.
+					foreach (string line in lines)
+					{
+						if (!line.Contains(" UnityEngine.") && line.Trim().Length > 0)
+						{
+							text += "\n  " + line.Trim();
+							break;
+						}
+					}
+				}
 			}
 			Write(text);
 		}

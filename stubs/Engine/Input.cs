@@ -33,6 +33,8 @@ namespace UnityEngine
 				s_Mouse = s_TouchQueue.Dequeue();
 			s_MouseDown = s_Mouse && !previous;
 			s_MouseUp = !s_Mouse && previous;
+			if (s_Keys.Count == 0 && s_PendingKeys.Count == 0 && s_KeysUp.Count == 0)
+				return;
 			HashSet<KeyCode> last = s_Keys;
 			s_Keys = s_PendingKeys;
 			s_PendingKeys = new HashSet<KeyCode>();

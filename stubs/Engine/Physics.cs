@@ -8,10 +8,12 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine
 {
 	/// <summary>
-	/// Plain physics. Colliders are boxes (BoxCollider; MeshCollider as the box of its mesh's bounds), all
-	/// turned with their objects, and capsules. As in the engine (transforms synced at the step), queries see
-	/// the colliders where the last step found them; colliders made since are gathered at the first query.
-	/// Bodies do not turn from contacts and slide without friction or bounce.
+	/// Plain physics. Colliders are boxes (BoxCollider; MeshCollider as the box of its mesh's bounds) and
+	/// capsules, turned and scaled with their objects. As in the engine, where transforms are synced to the
+	/// physics at the step, queries see bodies where the last step left them; colliders without a body are
+	/// looked at again when a ray or a body comes near, and every few steps anyway; colliders made since the
+	/// last step are gathered at the first query. Bodies do not turn from contacts, and they slide without
+	/// friction or bounce.
 	/// </summary>
 	public static class Physics
 	{
@@ -27,6 +29,10 @@ namespace UnityEngine
 		const float SliceDepth = 8f;
 		const int MaxSlices = 4096;
 		const int MaxSlicesPerShape = 32;
+		// Colliders without a body are worked out again at least this often (in steps), and whenever a body
+		// comes within StaleMargin of where they were last seen.
+		const int StaticRefreshSteps = 10;
+		const float StaleMargin = 2f;
 
 		static Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
 
@@ -103,8 +109,8 @@ namespace UnityEngine
 			{
 				z0 = float.IsInfinity(maxDistance) ? float.NegativeInfinity : origin.z + dir.z * maxDistance;
 			}
-			int first = SliceOf(z0);
-			int last = SliceOf(z1);
+			int first = SliceOf(z0 - StaleMargin);
+			int last = SliceOf(z1 + StaleMargin);
 			for (int slice = first; slice <= last; slice++)
 			{
 				List<PhysicsShape> shapes = s_Slices[slice];
@@ -178,7 +184,7 @@ namespace UnityEngine
 			{
 				GatherColliders();
 			}
-			BuildShapes();
+			BuildShapes(false);
 			GatherBodies();
 
 			// Motion.
@@ -247,7 +253,7 @@ namespace UnityEngine
 			if (s_GatheredChangeCount != s_ChangeCount)
 			{
 				GatherColliders();
-				BuildShapes();
+				BuildShapes(true);
 				for (int i = 0; i < s_ShapeCount; i++)
 				{
 					s_Shapes[i].body = null;
@@ -288,20 +294,28 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary> The shapes of the colliders that take part now, from their transforms. </summary>
-		static void BuildShapes()
+		/// <summary>
+		/// The shapes of the colliders that take part now, from their transforms. Colliders without a body
+		/// seldom move: each is worked out again every few steps (and whenever a body comes near, see
+		/// FindCandidates); the others every step.
+		/// </summary>
+		static void BuildShapes(bool all)
 		{
 			for (int i = 0; i < s_ShapeCount; i++)
 			{
 				PhysicsShape shape = s_Shapes[i];
 				Collider collider = shape.collider;
-				shape.built = false;
-				shape.solid = false;
 				if (collider == null || !collider.IsLive())
 				{
+					shape.built = false;
+					shape.solid = false;
 					continue;
 				}
-				collider.BuildShape(shape);
+				if (all || !shape.built || !ReferenceEquals(shape.rigidbody, null) || (i + s_Steps) % StaticRefreshSteps == 0)
+				{
+					collider.BuildShape(shape);
+					shape.builtStep = s_Steps;
+				}
 				shape.built = true;
 				shape.solid = !collider.isTrigger;
 			}
@@ -469,8 +483,8 @@ namespace UnityEngine
 						continue;
 					}
 					int stamp = ++s_QueryStamp;
-					int first = SliceOf(shape.min.z - margin);
-					int last = SliceOf(shape.max.z + margin);
+					int first = SliceOf(shape.min.z - margin - StaleMargin);
+					int last = SliceOf(shape.max.z + margin + StaleMargin);
 					for (int slice = first; slice <= last + 1; slice++)
 					{
 						List<PhysicsShape> others = slice <= last ? s_Slices[slice] : s_WideShapes;
@@ -491,9 +505,17 @@ namespace UnityEngine
 							{
 								continue;
 							}
-							if (shape.min.x > other.max.x + margin || shape.max.x < other.min.x - margin ||
-								shape.min.y > other.max.y + margin || shape.max.y < other.min.y - margin ||
-								shape.min.z > other.max.z + margin || shape.max.z < other.min.z - margin)
+							if (other.builtStep != s_Steps)
+							{
+								// Last seen some steps ago: if it is near, see where it is now.
+								if (!Near(shape, other, margin + StaleMargin))
+								{
+									continue;
+								}
+								other.collider.BuildShape(other);
+								other.builtStep = s_Steps;
+							}
+							if (!Near(shape, other, margin))
 							{
 								continue;
 							}
@@ -507,6 +529,13 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		static bool Near(PhysicsShape a, PhysicsShape b, float margin)
+		{
+			return !(a.min.x > b.max.x + margin || a.max.x < b.min.x - margin ||
+				a.min.y > b.max.y + margin || a.max.y < b.min.y - margin ||
+				a.min.z > b.max.z + margin || a.max.z < b.min.z - margin);
 		}
 
 		/// <summary> One raycast: tests shapes and keeps the nearest hit. </summary>
@@ -527,7 +556,22 @@ namespace UnityEngine
 					return;
 				}
 				shape.stamp = stamp;
-				if (!shape.built || !RayHitsBox(shape.min, shape.max, origin, dir, best))
+				if (!shape.built)
+				{
+					return;
+				}
+				if (shape.builtStep != s_Steps && ReferenceEquals(shape.rigidbody, null))
+				{
+					// Last seen some steps ago: if the ray passes near, see where it is now.
+					Vector3 stale = new Vector3(StaleMargin, StaleMargin, StaleMargin);
+					if (!RayHitsBox(shape.min - stale, shape.max + stale, origin, dir, best) || shape.collider == null)
+					{
+						return;
+					}
+					shape.collider.BuildShape(shape);
+					shape.builtStep = s_Steps;
+				}
+				if (!RayHitsBox(shape.min, shape.max, origin, dir, best))
 				{
 					return;
 				}
@@ -656,7 +700,6 @@ namespace UnityEngine
 		}
 
 		// ---- Mass ----
-		// ---- Mass ----
 
 		/// <summary> The centre of mass from the body's colliders, in its own space. </summary>
 		internal static Vector3 ComputeCenterOfMass(Rigidbody rigidbody)
@@ -704,7 +747,7 @@ namespace UnityEngine
 				float hi = axis == 0 ? max.x : axis == 1 ? max.y : max.z;
 				if (Math.Abs(d) < 1E-12f)
 				{
-					if (o < lo || o > hi)
+					if (o < lo - PhysicsShape.SurfaceTolerance || o > hi + PhysicsShape.SurfaceTolerance)
 					{
 						return false;
 					}
@@ -720,7 +763,7 @@ namespace UnityEngine
 				}
 				if (t1 > near) near = t1;
 				if (t2 < far) far = t2;
-				if (near > far)
+				if (near > far + PhysicsShape.SurfaceTolerance)
 				{
 					return false;
 				}
@@ -904,6 +947,7 @@ namespace UnityEngine
 		internal Rigidbody rigidbody;
 		internal PhysicsBody body;
 		internal bool built;
+		internal int builtStep;
 		internal bool solid;
 		internal int stamp;
 		internal int kind;
@@ -1032,6 +1076,9 @@ namespace UnityEngine
 
 		// ---- Raycast ----
 
+		// A ray that starts this near the surface counts as starting on it (outside), not inside.
+		internal const float SurfaceTolerance = 1E-04f;
+
 		/// <summary> Where the ray (unit direction) enters the shape within maxDistance; not if it starts inside. </summary>
 		internal bool Raycast(Vector3 origin, Vector3 dir, float maxDistance, out float distance, out Vector3 normal)
 		{
@@ -1058,13 +1105,13 @@ namespace UnityEngine
 				float h = axis == 0 ? half.x : axis == 1 ? half.y : half.z;
 				float o = Vector3.Dot(rel, u);
 				float d = Vector3.Dot(dir, u);
-				if (Math.Abs(o) > h)
+				if (Math.Abs(o) > h - SurfaceTolerance)
 				{
 					inside = false;
 				}
 				if (Math.Abs(d) < 1E-12f)
 				{
-					if (Math.Abs(o) > h)
+					if (Math.Abs(o) > h + SurfaceTolerance)
 					{
 						return false;
 					}
@@ -1090,11 +1137,11 @@ namespace UnityEngine
 					far = t2;
 				}
 			}
-			if (inside || nearAxis < 0 || near > far || near < 0f || near > maxDistance)
+			if (inside || nearAxis < 0 || near > far + SurfaceTolerance || near < -SurfaceTolerance || near > maxDistance)
 			{
 				return false;
 			}
-			distance = near;
+			distance = Math.Max(near, 0f);
 			normal = (nearAxis == 0 ? ax : nearAxis == 1 ? ay : az) * nearSign;
 			return true;
 		}
@@ -1104,7 +1151,8 @@ namespace UnityEngine
 			distance = 0f;
 			normal = Vector3.zero;
 			float r2 = radius * radius;
-			if ((origin - ClosestOnSegment(p0, p1, origin)).sqrMagnitude <= r2)
+			float inner = radius - SurfaceTolerance;
+			if (inner > 0f && (origin - ClosestOnSegment(p0, p1, origin)).sqrMagnitude < inner * inner)
 			{
 				return false;
 			}
@@ -1130,9 +1178,9 @@ namespace UnityEngine
 				{
 					float t = (-b - (float)Math.Sqrt(h)) / a;
 					float y = baoa + t * bard;
-					if (t >= 0f && y > 0f && y < baba)
+					if (t >= -SurfaceTolerance && y > 0f && y < baba)
 					{
-						best = Math.Min(best, t);
+						best = Math.Min(best, Math.Max(t, 0f));
 					}
 				}
 			}
@@ -1157,7 +1205,7 @@ namespace UnityEngine
 				return float.PositiveInfinity;
 			}
 			float t = -b - (float)Math.Sqrt(h);
-			return t >= 0f ? t : float.PositiveInfinity;
+			return t >= -SurfaceTolerance ? Math.Max(t, 0f) : float.PositiveInfinity;
 		}
 
 		// ---- Contacts ----

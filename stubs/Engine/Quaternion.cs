@@ -154,7 +154,7 @@ namespace UnityEngine
 				a += 360f;
 			if (a >= 360f)
 				a -= 360f;
-			return a;
+			return a == 0f ? 0f : a;
 		}
 
 		/// <summary> The rotation whose axes are the given (orthonormal) right, up and forward vectors. </summary>

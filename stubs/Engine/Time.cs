@@ -10,7 +10,6 @@ namespace UnityEngine
 		internal static double s_FixedTime;
 		internal static double s_UnscaledTime;
 		internal static double s_Realtime;
-		internal static double s_LevelLoadTime;
 		internal static float s_DeltaTime;
 		internal static float s_UnscaledDeltaTime;
 		internal static int s_FrameCount;
@@ -34,7 +33,6 @@ namespace UnityEngine
 			s_FixedTime = 0;
 			s_UnscaledTime = 0;
 			s_Realtime = 0;
-			s_LevelLoadTime = 0;
 			s_DeltaTime = 0f;
 			s_UnscaledDeltaTime = 0f;
 			s_FrameCount = 0;

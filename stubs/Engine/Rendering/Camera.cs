@@ -112,7 +112,7 @@ namespace UnityEngine
 		{
 			if (m_Orthographic)
 				return m_OrthographicSize;
-			return (float)Math.Tan(m_FieldOfView * 0.5 * Math.PI / 180.0) * depth;
+			return Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad) * depth;
 		}
 
 		/// <summary> Pixels from the screen's lower left corner; z is the distance in front of the camera. </summary>
@@ -124,16 +124,6 @@ namespace UnityEngine
 			float x = halfWidth != 0f ? local.x / halfWidth : 0f;
 			float y = halfHeight != 0f ? local.y / halfHeight : 0f;
 			return new Vector3((x + 1f) * 0.5f * Screen.width, (y + 1f) * 0.5f * Screen.height, local.z);
-		}
-
-		/// <summary> The world point at that pixel, z units in front of the camera. </summary>
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			float halfHeight = HalfHeightAt(position.z);
-			float halfWidth = halfHeight * aspect;
-			float x = Screen.width > 0 ? position.x / Screen.width * 2f - 1f : 0f;
-			float y = Screen.height > 0 ? position.y / Screen.height * 2f - 1f : 0f;
-			return transform.TransformPoint(new Vector3(x * halfWidth, y * halfHeight, position.z));
 		}
 	}
 
