@@ -87,7 +87,7 @@ public static class GameHost
 	/// <summary> What a button wired to OBJECT's METHOD does when it is pressed. </summary>
 	public static void Tap(string objectName, string methodName, string argument)
 	{
-		GameObject target = GameObject.Find(objectName);
+		GameObject target = objectName.Contains('#') ? Nth(objectName) : GameObject.Find(objectName);
 		if (target == null)
 		{
 			output.WriteLine("no active object " + objectName);
@@ -144,10 +144,18 @@ public static class GameHost
 		return line;
 	}
 
-	/// <summary> The text that the named object shows (inactive objects too). </summary>
+	/// <summary> NAME#N: the Nth active object of that name, for copies of one template (the store's cards). </summary>
+	static GameObject Nth(string name)
+	{
+		int hash = name.LastIndexOf('#');
+		return UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == name.Substring(0, hash))
+			.Skip(int.Parse(name.Substring(hash + 1)) - 1).FirstOrDefault();
+	}
+
+	/// <summary> The text that the named object (or NAME#N) shows (inactive objects too). </summary>
 	public static string TextOf(string objectName)
 	{
-		Text text = UnityEngine.Object.FindObjectsOfType<Text>(true).FirstOrDefault(t => t.name == objectName)
+		Text text = objectName.Contains('#') ? Nth(objectName)?.GetComponent<Text>() : UnityEngine.Object.FindObjectsOfType<Text>(true).FirstOrDefault(t => t.name == objectName)
 			?? UnityEngine.Object.FindObjectsOfType<Text>(true).FirstOrDefault(t => t.transform.parent && t.transform.parent.name == objectName);
 		return text == null ? "no text " + objectName : objectName + ": " + text.text;
 	}

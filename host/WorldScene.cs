@@ -14,7 +14,6 @@ public static class WorldScene
 {
 	// Layers (named with LayerMask.SetLayerName): the masks of GameLogic are made of these.
 	public const int WaterLayer = 4;
-	public const int GroundLayer = 8;
 	public const int RampLayer = 9;
 	public const int ObstacleLayer = 10;
 	public const int BoatLayer = 11;
@@ -68,10 +67,9 @@ public static class WorldScene
 		SceneObject("OfflineBonus").AddComponent<OfflineBonus>();
 		SceneObject("CurvedWorld").AddComponent<CurvedWorld>().curvature = 0.0003f;
 		BuildSunlight();
-		BuildCamera();
+		GameCamera gameCamera = BuildCamera();
 
 		BuildEffects();
-		GameCamera gameCamera = UnityEngine.Object.FindObjectOfType<GameCamera>();
 		gameCamera.levelUpEffect = levelUpEffect;
 		gameCamera.challengeCompleteEffect = challengeEffect;
 		gameCamera.finishlineEffect = finishEffect;
@@ -85,8 +83,10 @@ public static class WorldScene
 		gameLogic.instagramSkin = skins.instagram;
 		gameLogic.facebookSkin = skins.facebook;
 		gameLogic.waterLayer = 1 << WaterLayer;
-		gameLogic.groundLayers = (1 << WaterLayer) | (1 << GroundLayer) | (1 << RampLayer);
-		gameLogic.solidLayers = (1 << WaterLayer) | (1 << GroundLayer) | (1 << RampLayer) | (1 << ObstacleLayer);
+		// The water and the ramps are what a boat rides on; the rocks and buoys are solid too (the float
+		// ray and the ceiling check meet them).
+		gameLogic.groundLayers = (1 << WaterLayer) | (1 << RampLayer);
+		gameLogic.solidLayers = (1 << WaterLayer) | (1 << RampLayer) | (1 << ObstacleLayer);
 		BuildMissions(gameLogic);
 		// Indexed by the flips of a jump (clamped to the last): the landing boost is value * boost * 10.
 		gameLogic.perfectBoostValues = new float[] { 0f, 0.6f, 1f, 1.4f, 1.8f, 2.2f };
@@ -96,7 +96,7 @@ public static class WorldScene
 		BuildTrack(skins);
 
 		RacingControl racing = SceneObject("RacingControl").AddComponent<RacingControl>();
-		racing.racerCount = 5;
+		racing.racerCount = 4;
 		racing.lastSpawnFormFinish = 6;
 		racing.racerParent = Node("Racers", racing.transform, Vector3.zero).transform;
 		racing.botPrefab = BuildPawnPrefab("Bot", true).gameObject;
@@ -135,7 +135,6 @@ public static class WorldScene
 		LayerMask.SetLayerName(2, "Ignore Raycast");
 		LayerMask.SetLayerName(WaterLayer, "Water");
 		LayerMask.SetLayerName(5, "UI");
-		LayerMask.SetLayerName(GroundLayer, "Ground");
 		LayerMask.SetLayerName(RampLayer, "Ramp");
 		LayerMask.SetLayerName(ObstacleLayer, "Obstacle");
 		LayerMask.SetLayerName(BoatLayer, "Boat");
@@ -239,7 +238,7 @@ public static class WorldScene
 		sun.AddComponent<Sunlight>();
 	}
 
-	static void BuildCamera()
+	static GameCamera BuildCamera()
 	{
 		GameObject camObject = SceneObject("Main Camera");
 		camObject.tag = "MainCamera";
@@ -268,6 +267,7 @@ public static class WorldScene
 		gameCamera.boostEffect1 = BoostEffect("BoostEffect1", camObject.transform, 1);
 		gameCamera.boostEffect2 = BoostEffect("BoostEffect2", camObject.transform, 2);
 		gameCamera.boostEffect3 = BoostEffect("BoostEffect3", camObject.transform, 3);
+		return gameCamera;
 	}
 
 	static Transform BoostEffect(string name, Transform cam, int level)
@@ -459,8 +459,8 @@ public static class WorldScene
 		dragster.canTry = true;
 		shop.Add(dragster);
 
-		// Sold for money, through billing.
-		ShipSkin ducky = Skin("LuckyDuck", "Lucky Duck", "Finds lucky boxes more often.", 500, ShipSkin.size.small, new Color(1f, 0.85f, 0f));
+		// Sold for money, through billing (the store's card sells only the boat named "Duck" so).
+		ShipSkin ducky = Skin("Duck", "Lucky Duck", "Finds lucky boxes more often.", 500, ShipSkin.size.small, new Color(1f, 0.85f, 0f));
 		ducky.powers.Add(Power(BoatPower.Type.LuckyFind, BoatPower.ValueModifier.Set, 1f));
 		ducky.powers.Add(Power(BoatPower.Type.Coins, BoatPower.ValueModifier.Multiply, 1.5f));
 		ducky.buyForRealCurrency = true;
@@ -659,7 +659,7 @@ public static class WorldScene
 		else
 		{
 			PlayerControl player = root.AddComponent<PlayerControl>();
-			player.baseFastSpeed = 40f;
+			player.baseFastSpeed = 44f;
 			pawn = player;
 		}
 		pawn.front = front;
@@ -896,11 +896,11 @@ public static class WorldScene
 		p.obstacleLeft = WaterPiece("WaterPiece_ObstacleLeft", TrackScript.pieceType.Obstacle, 0);
 		// Rocks stand beside the middle of the track: a boat going straight passes, one steering into
 		// them crashes.
-		Rock(p.obstacleLeft.transform, new Vector3(-4.5f, 0f, 14f), new Vector3(5f, 3f, 3f));
+		Rock(p.obstacleLeft.transform, new Vector3(-5f, 0f, 14f), new Vector3(4f, 3f, 3f));
 		CoinLine(p.obstacleLeft.transform, 3.5f, 8f, 20f, 4);
 
 		p.obstacleRight = WaterPiece("WaterPiece_ObstacleRight", TrackScript.pieceType.Obstacle, 0);
-		Rock(p.obstacleRight.transform, new Vector3(4.5f, 0f, 14f), new Vector3(5f, 3f, 3f));
+		Rock(p.obstacleRight.transform, new Vector3(5f, 0f, 14f), new Vector3(4f, 3f, 3f));
 		CoinLine(p.obstacleRight.transform, -3.5f, 8f, 20f, 4);
 
 		p.obstacleMiddle = WaterPiece("WaterPiece_ObstacleMiddle", TrackScript.pieceType.Obstacle, 0);
@@ -1193,7 +1193,7 @@ public static class WorldScene
 	static GameObject PrefabRoot(string name, bool atOrigin = false)
 	{
 		GameObject go = SceneKit.Obj(name, null);
-		// Far below the world, so that no ray or body meets a prefab's colliders. Effects stay at the
+		// Far below the world (prefabs take no part in physics anyway). Effects stay at the
 		// origin: GameCamera puts them under itself with Instantiate(effect, parent), which keeps the
 		// prefab's position as the local one.
 		go.transform.position = atOrigin ? Vector3.zero : new Vector3(0f, -10000f, 0f);

@@ -76,7 +76,6 @@ public class GameLogic : MonoBehaviour
         {
             NewDayDetected();
         }
-        Var.lastDay = newDay;
         Var.SaveData();
     }
 

@@ -577,7 +577,8 @@ public class GuiControl : MonoBehaviour
 		// The exit popup opens when no screen is open, or an auto-ordered one is with none of
 		// shop, store, error or main-menu missions open, or whenever the special boat popup is
 		// open. An open error popup is closed through the purchaser. Any other case goes back on
-		// the active screen.
+		// the active screen, or on the open shop, store or missions once a popup closed over them
+		// has cleared the active one.
 		if ((!MenuScreen.activeScreen || MenuScreen.activeScreen.autoOrder) 
 			&& !shopMenu.open && !storeMenu.open && (!missionScreen.open || The.gameLogic.gameState != GameState.MainMenu) 
 			&& !MenuScreen.GetByName("ErrorPopup").open || specialBoatPopup.open) {
@@ -585,7 +586,7 @@ public class GuiControl : MonoBehaviour
 		} else if (MenuScreen.GetByName("ErrorPopup").open) {
 			The.purchaser.CloseErrorPopup ();
 		} else {
-			MenuScreen.activeScreen.Back ();
+			(MenuScreen.activeScreen ? MenuScreen.activeScreen : shopMenu.open ? shopMenu : storeMenu.open ? storeMenu : missionScreen).Back ();
 		}
 	}
 	public void CloseGame()

@@ -507,6 +507,9 @@ public class PlayerControl : Pawn
 
 	public override void Crash(CrashType targetType, bool modifyCrashType = false)
 	{
+		// God mode, the debug menu's cheat, keeps the player from crashing.
+		if (Cheats.godmode)
+			return;
 		if (!crashed)
 		{
 			// Unsinkable boats turn a sinking crash into a flip-over recovery and return before

@@ -223,6 +223,7 @@ public class ShopMenu : MenuScreen
                             // Remembers the ship that could not be afforded, so the next Refresh
                             // scrolls back to it.
                             selectedShip = currentUISkin.skin.name;
+                            ShowGemOffer(currentSkin.price - Var.secondCurrency);
                         }
                     }
                     break;

@@ -546,8 +546,6 @@ public class StoreCard : MonoBehaviour
     public void WatchAd()
     {
         print(message: "system.out StoreCard WatchAd...............");
-        The.guiControl.shopMenu.currentSkin = data.skin;
-        The.guiControl.shopMenu.TryBoat();
 
         // Without a connection an error is shown and no reward is given.
         if (!The.guiControl.CheckInternetConnection())
@@ -567,6 +565,8 @@ public class StoreCard : MonoBehaviour
 
             return;
         }
+        The.guiControl.shopMenu.currentSkin = data.skin;
+        The.guiControl.shopMenu.TryBoat();
     }
 
     private IEnumerator TimerCoroutine()
