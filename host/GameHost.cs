@@ -130,6 +130,7 @@ public static class GameHost
 	{
 		string screens = MenuScreen.screens == null ? "" : string.Join(",", MenuScreen.screens.Where(s => s && s.open).Select(s => s.name));
 		string line = "state=" + (The.gameLogic ? The.gameLogic.gameState.ToString() : "none")
+			+ (The.gameLogic && The.gameLogic.gameState == GameState.GameOver ? "/" + The.gameLogic.gameOverType : "")
 			+ " screens=" + screens
 			+ " coins=" + Var.totalScore.ToString("F0", CultureInfo.InvariantCulture)
 			+ " gems=" + Var.secondCurrency
@@ -140,6 +141,9 @@ public static class GameHost
 			line += " place=" + The.player.racePosition
 				+ " z=" + The.player.transform.position.z.ToString("F1", CultureInfo.InvariantCulture)
 				+ " speed=" + The.player.speed.ToString("F1", CultureInfo.InvariantCulture);
+			// A boat on trial (or not yet saved as chosen) differs from the saved choice.
+			if (The.player.currentSkin && The.player.currentSkin.name != Var.selectedShipName)
+				line += " skin=" + The.player.currentSkin.name;
 		}
 		return line;
 	}

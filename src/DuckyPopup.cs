@@ -107,8 +107,7 @@ public class DuckyPopup : MenuScreen
         {
             LeanTween.delayedCall(1, delegate
             {
-                // Moves the run score into the total and zeroes it so it is counted only once.
-                Var.totalScore += Var.score;
+                // The run score was banked at game over; zeroing it keeps it counted only once.
                 Var.score = 0;
                 LeanTween.scale(graphicsHolder, Vector3.zero, 0.15f).setEaseOutQuad();
                 // Waits for the 0.15 s shrink to finish before resetting.

@@ -323,8 +323,7 @@ public class ShopMenu : MenuScreen
             Var.tempSelectedShip = tryBoat;
             trySkin.tryShip = true;
 
-            // The score from the finished run is banked before the reset, so it is not lost.
-            Var.totalScore += Var.score;
+            // The score from the finished run was banked at game over, so it is only cleared here.
             Var.score = 0;
 
             tryBoat = null;

@@ -12,8 +12,8 @@ namespace UnityEngine
 	/// capsules, turned and scaled with their objects. As in the engine, where transforms are synced to the
 	/// physics at the step, queries see bodies where the last step left them; colliders without a body are
 	/// looked at again when a ray or a body comes near, and every few steps anyway; colliders made since the
-	/// last step are gathered at the first query. Bodies do not turn from contacts, and they slide without
-	/// friction or bounce.
+	/// last step are gathered at the first query. Bodies slide without friction or bounce; the one turn that
+	/// contacts give is a plain one: a body lying on a floor settles flat on it (see Rigidbody.Settle).
 	/// </summary>
 	public static class Physics
 	{
@@ -234,6 +234,10 @@ namespace UnityEngine
 					t.position = t.position + body.push;
 				}
 				body.rigidbody.SetStepResult(body.velocity, body.inertia);
+				if (body.settleWeight > 0f)
+				{
+					body.rigidbody.Settle(body.settle / body.settleWeight, body.settleNormal.normalized);
+				}
 			}
 			s_CandidateA.Clear();
 			s_CandidateB.Clear();
@@ -610,10 +614,19 @@ namespace UnityEngine
 			if (depth > -ContactOffset)
 			{
 				ColliderPair pair = new ColliderPair(shape.collider, other.collider);
-				if (s_TouchingNow.Add(pair) && !s_Touching.Contains(pair))
+				if (s_TouchingNow.Add(pair))
 				{
-					Vector3 otherVelocity = other.body != null && other.body.dynamic ? other.body.velocityBefore : Vector3.zero;
-					s_Events.Add(new ContactEvent(shape, other, point, normal, shape.body.velocityBefore, otherVelocity));
+					// Once a step for each touching pair: how each side would turn to lie on the other.
+					shape.body.AddSettle(shape, normal, depth);
+					if (other.body != null && other.body.dynamic)
+					{
+						other.body.AddSettle(other, -normal, depth);
+					}
+					if (!s_Touching.Contains(pair))
+					{
+						Vector3 otherVelocity = other.body != null && other.body.dynamic ? other.body.velocityBefore : Vector3.zero;
+						s_Events.Add(new ContactEvent(shape, other, point, normal, shape.body.velocityBefore, otherVelocity));
+					}
 				}
 			}
 			if (depth <= 0f)
@@ -834,6 +847,11 @@ namespace UnityEngine
 		internal Vector3 velocity;
 		internal Vector3 velocityBefore;
 		internal Vector3 push;
+		// The step's floor contacts: the turns (axis times angle) that would lay the shapes on them, and
+		// their normals, weighted by depth.
+		internal Vector3 settle;
+		internal Vector3 settleNormal;
+		internal float settleWeight;
 
 		internal void Reset(Rigidbody rigidbody, int index)
 		{
@@ -847,6 +865,54 @@ namespace UnityEngine
 			velocity = Vector3.zero;
 			velocityBefore = Vector3.zero;
 			push = Vector3.zero;
+			settle = Vector3.zero;
+			settleNormal = Vector3.zero;
+			settleWeight = 0f;
+		}
+
+		/// <summary>
+		/// A contact of one of the body's shapes with a surface of normal n (towards the shape) that holds it
+		/// up against gravity (a floor, not a wall or a ceiling): the turn that lays the shape on it - a
+		/// capsule's axis into the surface's plane, a box's face nearest to it flat on it.
+		/// </summary>
+		internal void AddSettle(PhysicsShape shape, Vector3 n, float depth)
+		{
+			Vector3 g = Physics.gravity;
+			if (!shape.solid || !rigidbody.useGravity || g.sqrMagnitude < 1E-06f || Vector3.Dot(n, -g.normalized) < 0.5f)
+			{
+				return;
+			}
+			Vector3 turn;
+			if (shape.kind == PhysicsShape.CapsuleKind)
+			{
+				Vector3 axis = shape.p1 - shape.p0;
+				if (axis.sqrMagnitude < 1E-08f)
+				{
+					return;
+				}
+				axis = axis.normalized;
+				Vector3 k = Vector3.Cross(n, axis);
+				float across = k.magnitude;
+				if (across < 1E-03f)
+				{
+					return;
+				}
+				turn = k * ((float)Math.Asin(Mathf.Clamp(Vector3.Dot(axis, n), -1f, 1f)) / across);
+			}
+			else
+			{
+				Vector3 face = shape.ax;
+				if (Math.Abs(Vector3.Dot(shape.ay, n)) > Math.Abs(Vector3.Dot(face, n))) face = shape.ay;
+				if (Math.Abs(Vector3.Dot(shape.az, n)) > Math.Abs(Vector3.Dot(face, n))) face = shape.az;
+				if (Vector3.Dot(face, n) < 0f) face = -face;
+				Vector3 k = Vector3.Cross(face, n);
+				float across = k.magnitude;
+				turn = across < 1E-06f ? Vector3.zero : k * ((float)Math.Acos(Mathf.Clamp(Vector3.Dot(face, n), -1f, 1f)) / across);
+			}
+			float weight = Math.Max(depth, 0f) + Physics.ContactOffset;
+			settle += turn * weight;
+			settleNormal += n * weight;
+			settleWeight += weight;
 		}
 
 		/// <summary>

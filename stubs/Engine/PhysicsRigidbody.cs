@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Rigidbody, a body that Physics.Simulate moves by its velocity,
-// gravity, forces, torques and drag, within its constraints, and pushes out of the colliders it runs into.
+// gravity, forces, torques and drag, within its constraints, pushes out of the colliders it runs into and
+// settles flat on a floor it lies on.
 using System;
 
 namespace UnityEngine
@@ -296,6 +297,28 @@ namespace UnityEngine
 				m_StepsAtRest = 0;
 			}
 		}
+
+		/// <summary>
+		/// A plain stand-in for the turning that contact forces and gravity give a body lying on a floor: its
+		/// tilting (turning about axes across the floor's normal) becomes the turn (axis times angle, world)
+		/// that lays its shape on the floor, at SettleRate of it a second, so it settles without
+		/// overshooting. Spin about the normal is kept; the constraints and the speed limit hold.
+		/// </summary>
+		internal void Settle(Vector3 turn, Vector3 normal)
+		{
+			Vector3 w = m_AngularVelocity;
+			w = normal * Vector3.Dot(w, normal) + turn * SettleRate;
+			float speed = w.magnitude;
+			if (speed > m_MaxAngularVelocity && speed > 0f)
+			{
+				w *= m_MaxAngularVelocity / speed;
+			}
+			Quaternion rot = transform.rotation;
+			m_AngularVelocity = FreezeAngular(w, rot, Quaternion.Inverse(rot));
+		}
+
+		// How fast a body lying on a floor settles: this share of its tilt a second.
+		internal const float SettleRate = 10f;
 
 		internal Vector3 CurrentVelocity
 		{
