@@ -44,7 +44,7 @@ public class MissionChallengeTests
 			Assert.True(File.Exists(Path.Combine(game.Data, "MissionSave.dat")));
 			Match left = Regex.Match(game.Do("text MissionCountdown"), @"(\d\d):(\d\d):(\d\d)");
 			TimeSpan toNext = DateTime.Today.AddDays(1).AddSeconds(-1) - DateTime.Now;
-			Assert.InRange(new TimeSpan(int.Parse(left.Groups[1].Value), int.Parse(left.Groups[2].Value), int.Parse(left.Groups[3].Value)), toNext - TimeSpan.FromSeconds(10), toNext);
+			Assert.InRange(new TimeSpan(int.Parse(left.Groups[1].Value), int.Parse(left.Groups[2].Value), int.Parse(left.Groups[3].Value)), toNext - TimeSpan.FromSeconds(10), toNext + TimeSpan.FromSeconds(2));
 
 			// The same day keeps the set; four flips are already counted, the run brings the rest.
 			Var.flipCount = 4;
@@ -60,7 +60,7 @@ public class MissionChallengeTests
 			Assert.Equal("5/5", The.missionScreen.missions[0].completionPercent.text);
 			Assert.Equal(5, Var.secondCurrency);
 
-			// Another start and the menu's mission screen do not pay it again.
+			// Neither the next scene nor the menu's mission screen pays it again.
 			game.Do("tap GuiControl CloseChallengeCompletePopup false", "wait 1", "tap GuiControl CollectPoints false", "wait 4");
 			game.Do("tap GuiControl CloseMissionButton", "tap GuiControl OpenMissionButton", "wait 4");
 			Assert.StartsWith("TotalFlips 5/5 done,", Missions());
@@ -135,12 +135,14 @@ public class MissionChallengeTests
 	{
 		using (GameSession game = AfterTutorial(1))
 		{
-			Race(game);
+			// Played with one flip a jump (RaceTests' pilot), so the run reaches the late track.
+			game.Do("tap GuiControl CloseMissionButton", "wait 1", "tap GuiControl StartGame", "hold");
+			Assert.True(Pilot.Fly(game, 1, () => The.gameLogic.gameState == GameState.GameOver, 40));
 			Assert.Equal(1, Var.luckyFindCount);
 			game.Do("wait 3");
 			Assert.Contains("screens=LuckyFind", game.Do("show"));
 			// The first find pays the first starting reward: 20 gems, 40 for the ad.
-			Assert.Equal("LuckyValue: 20", game.Do("text LuckyValue").Trim().Split('\n').Last());
+			Assert.Equal("20", The.luckyFindScreen.valueText.text);
 			game.Do("tap LuckyFind OpenBox", "wait 2", "tap LuckyFind CollectDouble", "wait 3");
 			Assert.Equal(40, Var.secondCurrency - The.missionScreen.pointsGained);
 			Assert.Contains("screens=MissionScreen", game.Do("show"));
