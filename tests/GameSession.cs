@@ -27,6 +27,19 @@ public sealed class GameSession : IDisposable
 		Restart(seed);
 	}
 
+	/// <summary> A profile past the tutorial (edit changes it further), saved and started again. </summary>
+	public static GameSession PastTutorial(int seed = 1, Action edit = null)
+	{
+		GameSession game = new GameSession(seed: seed);
+		game.Do("wait 4");
+		Var.tutorialCompleted = true;
+		edit?.Invoke();
+		Var.SaveData();
+		game.Restart(seed);
+		game.Do("wait 4");
+		return game;
+	}
+
 	/// <summary> Quits and starts the game again on the same save folder. </summary>
 	public void Restart(int seed = 1)
 	{

@@ -10,12 +10,7 @@ public class MissionChallengeTests
 	/// <summary> A profile past the tutorial, started again (the missions of the day are then set). </summary>
 	static GameSession AfterTutorial(int seed, Action edit = null)
 	{
-		GameSession game = new GameSession(seed: seed);
-		game.Do("wait 4");
-		Var.tutorialCompleted = true;
-		Var.SaveData();
-		game.Restart(seed);
-		game.Do("wait 4");
+		GameSession game = GameSession.PastTutorial(seed);
 		if (edit != null)
 		{
 			edit();

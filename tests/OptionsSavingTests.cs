@@ -7,17 +7,7 @@ using Xunit;
 public class OptionsSavingTests
 {
 	/// <summary> A player past the tutorial at the rate-us level (the save set up, then started again). </summary>
-	static GameSession Veteran(int seed = 1)
-	{
-		GameSession game = new GameSession(seed: seed);
-		game.Do("wait 1");
-		Var.tutorialCompleted = true;
-		Var.startingLevel = 1;
-		Var.SaveData();
-		game.Restart(seed);
-		game.Do("wait 4");
-		return game;
-	}
+	static GameSession Veteran(int seed = 1) => GameSession.PastTutorial(seed, () => Var.startingLevel = 1);
 
 	/// <summary> A whole race in god mode (it cannot crash), to its game over. </summary>
 	static string Race(GameSession game, params string[] cheats)

@@ -10,13 +10,8 @@ public class RaceTests
 	/// <summary> A profile past the tutorial (and edited), started again, at the main menu. </summary>
 	static GameSession Finished(int seed, Action edit = null)
 	{
-		GameSession game = new GameSession(seed: seed);
-		game.Do("wait 4");
-		Var.tutorialCompleted = true;
-		edit?.Invoke();
-		Var.SaveData();
-		game.Restart(seed);
-		game.Do("wait 4", "tap GuiControl CloseChallengeCompletePopup false", "wait 1");
+		GameSession game = GameSession.PastTutorial(seed, edit);
+		game.Do("tap GuiControl CloseChallengeCompletePopup false", "wait 1");
 		return game;
 	}
 

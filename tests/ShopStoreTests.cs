@@ -14,12 +14,8 @@ public class ShopStoreTests : IDisposable
 	{
 		File.WriteAllText(settings, "{\"mystery_box_chance\": 0" + remoteSettings + "}");
 		Environment.SetEnvironmentVariable("GAME_REMOTE_SETTINGS", settings);
-		GameSession game = new GameSession();
-		game.Do("wait 4");
-		Var.tutorialCompleted = true;
-		Var.SaveData();
-		game.Restart();
-		game.Do("wait 4", "tap GuiControl CloseMissionButton", "wait 1");
+		GameSession game = GameSession.PastTutorial();
+		game.Do("tap GuiControl CloseMissionButton", "wait 1");
 		return game;
 	}
 
