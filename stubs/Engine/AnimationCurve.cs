@@ -128,22 +128,6 @@ namespace UnityEngine
 			return Array.FindIndex(m_Keys, k => k.time == key.time);
 		}
 
-		public int MoveKey(int index, Keyframe key)
-		{
-			List<Keyframe> list = new List<Keyframe>(m_Keys);
-			list.RemoveAt(index);
-			m_Keys = list.ToArray();
-			int result = AddKey(key);
-			return result;
-		}
-
-		public void RemoveKey(int index)
-		{
-			List<Keyframe> list = new List<Keyframe>(m_Keys);
-			list.RemoveAt(index);
-			m_Keys = list.ToArray();
-		}
-
 		/// <summary> Sets the key's tangents from its neighbours (flat at the ends). </summary>
 		public void SmoothTangents(int index, float weight)
 		{

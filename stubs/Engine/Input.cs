@@ -63,11 +63,6 @@ namespace UnityEngine
 			return button == 0 && s_Mouse;
 		}
 
-		public static bool GetMouseButtonDown(int button)
-		{
-			return button == 0 && s_MouseDown;
-		}
-
 		public static bool GetMouseButtonUp(int button)
 		{
 			return button == 0 && s_MouseUp;
@@ -92,22 +87,10 @@ namespace UnityEngine
 			return s_Keys.Contains(key);
 		}
 
-		public static bool GetKeyUp(KeyCode key)
-		{
-			if (key == KeyCode.Mouse0)
-				return s_MouseUp;
-			return s_KeysUp.Contains(key);
-		}
-
 		public static float GetAxis(string axisName)
 		{
 			float v;
 			return s_Axes.TryGetValue(axisName, out v) ? v : 0f;
-		}
-
-		public static float GetAxisRaw(string axisName)
-		{
-			return GetAxis(axisName);
 		}
 	}
 

@@ -177,12 +177,6 @@ namespace UnityEngine
 			WakeUp();
 		}
 
-		/// <summary> AddForce with the force in the body's own axes. </summary>
-		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force)
-		{
-			AddForce(transform.rotation * force, mode);
-		}
-
 		/// <summary> A torque in world space; it turns the body through its inertia (Force, Impulse). </summary>
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
 		{
@@ -204,12 +198,6 @@ namespace UnityEngine
 		public void MovePosition(Vector3 position)
 		{
 			this.position = position;
-		}
-
-		/// <summary> Turns the body to the rotation (a dynamic body is turned at once). </summary>
-		public void MoveRotation(Quaternion rot)
-		{
-			rotation = rot;
 		}
 
 		/// <summary> True once the body has stayed at rest (nearly no motion) for a while. </summary>

@@ -32,16 +32,6 @@ namespace UnityEngine
 			return mask;
 		}
 
-		/// <summary> The name of layer 0..31, or "" when it has none. </summary>
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= 32)
-			{
-				return "";
-			}
-			return s_LayerNames[layer] ?? "";
-		}
-
 		/// <summary> The layer with that name, or -1. </summary>
 		public static int NameToLayer(string layerName)
 		{
@@ -57,25 +47,6 @@ namespace UnityEngine
 				}
 			}
 			return -1;
-		}
-
-		/// <summary> The mask of the named layers; names that are no layer add nothing. </summary>
-		public static int GetMask(params string[] layerNames)
-		{
-			if (layerNames == null)
-			{
-				throw new ArgumentNullException("layerNames");
-			}
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1)
-				{
-					mask |= 1 << layer;
-				}
-			}
-			return mask;
 		}
 
 		/// <summary> For the host: names a layer as the project's tag and layer settings would. </summary>
@@ -126,11 +97,6 @@ namespace UnityEngine
 		{
 			get { return m_Direction; }
 			set { m_Direction = value.normalized; }
-		}
-
-		public Vector3 GetPoint(float distance)
-		{
-			return m_Origin + m_Direction * distance;
 		}
 
 		public override string ToString()
@@ -302,11 +268,6 @@ namespace UnityEngine
 		public ContactPoint[] contacts
 		{
 			get { return (ContactPoint[])m_Contacts.Clone(); }
-		}
-
-		public int contactCount
-		{
-			get { return m_Contacts.Length; }
 		}
 	}
 

@@ -178,19 +178,6 @@ namespace UnityEngine
 			return s_Values.TryGetValue(key, out v) && v is string s ? s : defaultValue;
 		}
 
-		public static bool HasKey(string key)
-		{
-			EnsureLoaded();
-			return s_Values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			EnsureLoaded();
-			if (s_Values.Remove(key))
-				Write();
-		}
-
 		public static void DeleteAll()
 		{
 			EnsureLoaded();

@@ -67,32 +67,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					Vector2 v = new Vector2(value * 2f - 1f, value * 2f - 1f);
-					if (v.sqrMagnitude <= 1f)
-						return v;
-				}
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 v = insideUnitSphere;
-					if (v.sqrMagnitude > 1E-4f)
-						return v.normalized;
-				}
-			}
-		}
-
 		public static Quaternion rotation
 		{
 			get

@@ -20,16 +20,6 @@ namespace UnityEngine.SceneManagement
 		{
 			get { return Engine.SceneIndex(m_Name); }
 		}
-
-		public bool isLoaded
-		{
-			get { return m_Name != null && m_Name == Engine.s_ActiveScene; }
-		}
-
-		public bool IsValid()
-		{
-			return !string.IsNullOrEmpty(m_Name);
-		}
 	}
 
 	public static class SceneManager
@@ -48,11 +38,6 @@ namespace UnityEngine.SceneManagement
 				return;
 			}
 			Engine.QueueSceneLoad(name);
-		}
-
-		public static Scene GetActiveScene()
-		{
-			return new Scene(Engine.s_ActiveScene);
 		}
 	}
 }

@@ -15,11 +15,5 @@ namespace UnityEngine
 		{
 			get { return s_Height; }
 		}
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			s_Width = width;
-			s_Height = height;
-		}
 	}
 }

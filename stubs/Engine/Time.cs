@@ -52,11 +52,6 @@ namespace UnityEngine
 			get { return Engine.s_InFixed ? s_FixedDeltaTime : s_DeltaTime; }
 		}
 
-		public static float unscaledTime
-		{
-			get { return (float)s_UnscaledTime; }
-		}
-
 		public static float unscaledDeltaTime
 		{
 			get { return s_UnscaledDeltaTime; }

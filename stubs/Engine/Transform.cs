@@ -167,11 +167,6 @@ namespace UnityEngine
 			return current;
 		}
 
-		public int GetSiblingIndex()
-		{
-			return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0;
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (m_Parent == null)
@@ -183,22 +178,6 @@ namespace UnityEngine
 			if (index > list.Count)
 				index = list.Count;
 			list.Insert(index, this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_Children.ToArray())
-				child.SetParent(null, true);
 		}
 
 		public IEnumerator GetEnumerator()
@@ -310,12 +289,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
-		}
-
 		public Vector3 forward
 		{
 			get { return rotation * Vector3.forward; }
@@ -389,14 +362,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(float x, float y, float z)
 		{
 			return InverseTransformDirection(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			Vector3 v = vector;
-			for (Transform t = this; t != null; t = t.m_Parent)
-				v = t.m_LocalRotation * Vector3.Scale(t.m_LocalScale, v);
-			return v;
 		}
 
 		public Vector3 InverseTransformVector(Vector3 vector)
@@ -474,13 +439,6 @@ namespace UnityEngine
 				rotation = rotation * Quaternion.AngleAxis(angle, axis);
 			else
 				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 
 		public void LookAt(Transform target)

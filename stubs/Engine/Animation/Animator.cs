@@ -21,11 +21,6 @@ namespace UnityEngine
 			return m_Name != null && (m_Name == name || m_Name.EndsWith("." + name, StringComparison.Ordinal) || name.EndsWith("." + m_Name, StringComparison.Ordinal));
 		}
 
-		public int shortNameHash
-		{
-			get { return Animator.StringToHash(m_Name ?? string.Empty); }
-		}
-
 		public float normalizedTime
 		{
 			get { return m_NormalizedTime; }
@@ -113,26 +108,6 @@ namespace UnityEngine
 		{
 			int index = m_FloatNames.IndexOf(name);
 			return index >= 0 ? m_FloatValues[index] : 0f;
-		}
-
-		public void SetInteger(string name, int value)
-		{
-			int index = m_IntNames.IndexOf(name);
-			if (index < 0)
-			{
-				m_IntNames.Add(name);
-				m_IntValues.Add(value);
-			}
-			else
-			{
-				m_IntValues[index] = value;
-			}
-		}
-
-		public int GetInteger(string name)
-		{
-			int index = m_IntNames.IndexOf(name);
-			return index >= 0 ? m_IntValues[index] : 0;
 		}
 
 		public void Play(string stateName)

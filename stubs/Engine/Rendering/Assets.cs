@@ -123,23 +123,9 @@ namespace UnityEngine
 			s_GlobalVectors[name] = value;
 		}
 
-		public static Vector4 GetGlobalVector(string name)
-		{
-			Vector4 value;
-			s_GlobalVectors.TryGetValue(name, out value);
-			return value;
-		}
-
 		public static void SetGlobalFloat(string name, float value)
 		{
 			s_GlobalFloats[name] = value;
-		}
-
-		public static float GetGlobalFloat(string name)
-		{
-			float value;
-			s_GlobalFloats.TryGetValue(name, out value);
-			return value;
 		}
 	}
 

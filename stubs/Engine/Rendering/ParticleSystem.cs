@@ -132,16 +132,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isStopped
-		{
-			get { return !isPlaying && !isPaused; }
-		}
-
-		public bool isEmitting
-		{
-			get { return isPlaying; }
-		}
-
 		/// <summary> The particles alive now. </summary>
 		public int particleCount
 		{
@@ -414,18 +404,6 @@ namespace UnityEngine
 				set { m_ConstantMax = value; }
 			}
 
-			public float constantMin
-			{
-				get { return m_ConstantMin; }
-				set { m_ConstantMin = value; }
-			}
-
-			public float constantMax
-			{
-				get { return m_ConstantMax; }
-				set { m_ConstantMax = value; }
-			}
-
 			/// <summary> The constant, or the middle of the two. </summary>
 			internal float AverageValue
 			{
@@ -461,18 +439,6 @@ namespace UnityEngine
 			}
 
 			public Color color
-			{
-				get { return m_ColorMax; }
-				set { m_ColorMax = value; }
-			}
-
-			public Color colorMin
-			{
-				get { return m_ColorMin; }
-				set { m_ColorMin = value; }
-			}
-
-			public Color colorMax
 			{
 				get { return m_ColorMax; }
 				set { m_ColorMax = value; }

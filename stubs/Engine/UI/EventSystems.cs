@@ -10,11 +10,6 @@ namespace UnityEngine.EventSystems
 		{
 		}
 
-		/// <summary> True while the component is enabled on an object active in the hierarchy. </summary>
-		public virtual bool IsActive()
-		{
-			return isActiveAndEnabled;
-		}
 	}
 
 	/// <summary> The scene's event system. It draws and raycasts nothing: whether the pointer is over a UI
@@ -51,12 +46,6 @@ namespace UnityEngine.EventSystems
 				return null;
 			}
 			set { s_Current = value; }
-		}
-
-		/// <summary> The selected UI object (or null). </summary>
-		public GameObject currentSelectedGameObject
-		{
-			get { return m_CurrentSelected; }
 		}
 
 		public void SetSelectedGameObject(GameObject selected)

@@ -36,12 +36,6 @@ namespace UnityEngine.UI
 			set { m_Color = value; }
 		}
 
-		public virtual bool raycastTarget
-		{
-			get { return m_RaycastTarget; }
-			set { m_RaycastTarget = value; }
-		}
-
 		public RectTransform rectTransform
 		{
 			get { return transform as RectTransform; }
@@ -70,12 +64,6 @@ namespace UnityEngine.UI
 		{
 			get { return m_Text; }
 			set { m_Text = value ?? string.Empty; }
-		}
-
-		public int fontSize
-		{
-			get { return m_FontSize; }
-			set { m_FontSize = value; }
 		}
 
 		public TextAnchor alignment

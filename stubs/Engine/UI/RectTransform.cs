@@ -14,11 +14,6 @@ namespace UnityEngine
 	/// </summary>
 	public class RectTransform : Transform
 	{
-		public enum Axis
-		{
-			Horizontal = 0,
-			Vertical = 1
-		}
 
 		private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 		private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);

@@ -67,12 +67,6 @@ namespace UnityEngine.UI
 			set { m_Vertical = value; }
 		}
 
-		public MovementType movementType
-		{
-			get { return m_MovementType; }
-			set { m_MovementType = value; }
-		}
-
 		public bool inertia
 		{
 			get { return m_Inertia; }
@@ -124,12 +118,6 @@ namespace UnityEngine.UI
 		{
 			get { return GetNormalizedPosition(1); }
 			set { SetNormalizedPosition(value, 1); }
-		}
-
-		/// <summary> Stops the coasting. </summary>
-		public void StopMovement()
-		{
-			m_Velocity = new Vector2(0f, 0f);
 		}
 
 		private RectTransform ViewRect

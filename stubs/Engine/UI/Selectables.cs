@@ -14,22 +14,10 @@ namespace UnityEngine.UI
 		private Sprite m_SelectedSprite;
 		private Sprite m_DisabledSprite;
 
-		public Sprite highlightedSprite
-		{
-			get { return m_HighlightedSprite; }
-			set { m_HighlightedSprite = value; }
-		}
-
 		public Sprite pressedSprite
 		{
 			get { return m_PressedSprite; }
 			set { m_PressedSprite = value; }
-		}
-
-		public Sprite selectedSprite
-		{
-			get { return m_SelectedSprite; }
-			set { m_SelectedSprite = value; }
 		}
 
 		public Sprite disabledSprite
