@@ -12,7 +12,7 @@ using UnityEngine;
 /// </summary>
 public static class WorldScene
 {
-	// Layers (named with LayerMask.SetLayerName): the masks of GameLogic are made of these.
+	// Layers: the masks of GameLogic are made of these.
 	public const int WaterLayer = 4;
 	public const int RampLayer = 9;
 	public const int ObstacleLayer = 10;
@@ -55,7 +55,6 @@ public static class WorldScene
 		blankTexture = new Texture2D(4, 4);
 		blankTexture.name = "Blank";
 
-		NameLayers();
 
 		// GameLogic comes first: its Awake loads the save, which the other Awakes read.
 		GameLogic gameLogic = SceneObject("GameLogic").AddComponent<GameLogic>();
@@ -127,20 +126,6 @@ public static class WorldScene
 
 	// ------------------------------------------------------------------------------------------
 	// Layers, sound, resources, light, camera
-
-	static void NameLayers()
-	{
-		LayerMask.SetLayerName(0, "Default");
-		LayerMask.SetLayerName(1, "TransparentFX");
-		LayerMask.SetLayerName(2, "Ignore Raycast");
-		LayerMask.SetLayerName(WaterLayer, "Water");
-		LayerMask.SetLayerName(5, "UI");
-		LayerMask.SetLayerName(RampLayer, "Ramp");
-		LayerMask.SetLayerName(ObstacleLayer, "Obstacle");
-		LayerMask.SetLayerName(BoatLayer, "Boat");
-		LayerMask.SetLayerName(TrackSideLayer, "TrackSide");
-		LayerMask.SetLayerName(SceneryLayer, "Scenery");
-	}
 
 	static void BuildSound()
 	{

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Application, an Android phone. OpenURL logs the address and, like a
-// phone leaving for another app and coming back, sends OnApplicationPause(true) then OnApplicationPause(false).
+// phone leaving for another app and coming back, sends OnApplicationFocus(false), OnApplicationPause(true), then
+// OnApplicationPause(false) and OnApplicationFocus(true).
 using System;
 using System.IO;
 
@@ -58,8 +59,10 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			Engine.Write("OpenURL: " + url);
+			Engine.SendApplicationFocus(false);
 			Engine.SendApplicationPause(true);
 			Engine.SendApplicationPause(false);
+			Engine.SendApplicationFocus(true);
 		}
 
 		public static void Quit()

@@ -323,23 +323,5 @@ namespace UnityEngine
 				throw new ArgumentNullException(nameof(name));
 			return Engine.FindGameObject(name);
 		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> result = new List<GameObject>();
-			foreach (Object o in Engine.FindLive(typeof(GameObject), false, false))
-			{
-				GameObject go = (GameObject)o;
-				if (go.m_Tag == tag)
-					result.Add(go);
-			}
-			return result.ToArray();
-		}
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal static bool s_LastQueued;
 		internal static HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
 		static HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
-		static HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
 		internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
 		internal static void QueueTouch(bool down)
@@ -33,15 +32,10 @@ namespace UnityEngine
 				s_Mouse = s_TouchQueue.Dequeue();
 			s_MouseDown = s_Mouse && !previous;
 			s_MouseUp = !s_Mouse && previous;
-			if (s_Keys.Count == 0 && s_PendingKeys.Count == 0 && s_KeysUp.Count == 0)
+			if (s_Keys.Count == 0 && s_PendingKeys.Count == 0)
 				return;
-			HashSet<KeyCode> last = s_Keys;
 			s_Keys = s_PendingKeys;
 			s_PendingKeys = new HashSet<KeyCode>();
-			s_KeysUp = new HashSet<KeyCode>();
-			foreach (KeyCode k in last)
-				if (!s_Keys.Contains(k))
-					s_KeysUp.Add(k);
 		}
 
 		internal static void Reset()
@@ -54,7 +48,6 @@ namespace UnityEngine
 			s_LastQueued = false;
 			s_PendingKeys = new HashSet<KeyCode>();
 			s_Keys = new HashSet<KeyCode>();
-			s_KeysUp = new HashSet<KeyCode>();
 			s_Axes.Clear();
 		}
 

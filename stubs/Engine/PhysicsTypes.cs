@@ -1,17 +1,14 @@
-// Stand-in for the Unity engine (UnityEngine): the small physics types - LayerMask with its table of layer
-// names, Ray, RaycastHit, ContactPoint, Collision, ForceMode and RigidbodyConstraints.
+// Stand-in for the Unity engine (UnityEngine): the small physics types - LayerMask, Ray, RaycastHit,
+// ContactPoint, Collision, ForceMode and RigidbodyConstraints.
 using System;
 
 namespace UnityEngine
 {
 	/// <summary>
-	/// A set of layers, one bit a layer (layer 4 is 1 &lt;&lt; 4 = 16), and the table of layer names that the
-	/// project settings hold in the engine. The host names its own layers with SetLayerName.
+	/// A set of layers, one bit a layer (layer 4 is 1 &lt;&lt; 4 = 16).
 	/// </summary>
 	public struct LayerMask
 	{
-		static readonly string[] s_LayerNames = DefaultLayerNames();
-
 		int m_Mask;
 
 		public int value
@@ -30,48 +27,6 @@ namespace UnityEngine
 			LayerMask mask;
 			mask.m_Mask = intVal;
 			return mask;
-		}
-
-		/// <summary> The layer with that name, or -1. </summary>
-		public static int NameToLayer(string layerName)
-		{
-			if (string.IsNullOrEmpty(layerName))
-			{
-				return -1;
-			}
-			for (int layer = 0; layer < 32; layer++)
-			{
-				if (s_LayerNames[layer] == layerName)
-				{
-					return layer;
-				}
-			}
-			return -1;
-		}
-
-		/// <summary> For the host: names a layer as the project's tag and layer settings would. </summary>
-		public static void SetLayerName(int layer, string name)
-		{
-			if (layer < 0 || layer >= 32)
-			{
-				throw new ArgumentOutOfRangeException("layer", "A layer is 0 to 31.");
-			}
-			s_LayerNames[layer] = name ?? "";
-		}
-
-		static string[] DefaultLayerNames()
-		{
-			string[] names = new string[32];
-			for (int i = 0; i < names.Length; i++)
-			{
-				names[i] = "";
-			}
-			names[0] = "Default";
-			names[1] = "TransparentFX";
-			names[2] = "Ignore Raycast";
-			names[4] = "Water";
-			names[5] = "UI";
-			return names;
 		}
 	}
 

@@ -28,7 +28,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// An animator without a state machine: triggers, bools, floats and integers are kept and read back
+	/// An animator without a state machine: triggers, bools and floats are kept and read back
 	/// (a trigger stays set until ResetTrigger, as nothing consumes it; GetBool reads a trigger as the
 	/// engine does), and Play records the state that it asks for.
 	/// </summary>
@@ -40,8 +40,6 @@ namespace UnityEngine
 		private List<bool> m_BoolValues = new List<bool>();
 		private List<string> m_FloatNames = new List<string>();
 		private List<float> m_FloatValues = new List<float>();
-		private List<string> m_IntNames = new List<string>();
-		private List<int> m_IntValues = new List<int>();
 		private string m_State;
 		private float m_StateNormalizedTime;
 		private float m_Speed = 1f;
@@ -135,8 +133,6 @@ namespace UnityEngine
 			m_BoolValues.Clear();
 			m_FloatNames.Clear();
 			m_FloatValues.Clear();
-			m_IntNames.Clear();
-			m_IntValues.Clear();
 			m_State = null;
 			m_StateNormalizedTime = 0f;
 		}

@@ -20,11 +20,10 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-	/// <summary> The base of the UI elements that would draw: a colour and whether it takes raycasts. </summary>
+	/// <summary> The base of the UI elements that would draw: a colour. </summary>
 	public abstract class Graphic : UIBehaviour
 	{
 		private Color m_Color = Color.white;
-		private bool m_RaycastTarget = true;
 
 		protected Graphic()
 		{
@@ -49,11 +48,10 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary> A UI label: keeps its text (null reads back as ""), size and alignment. </summary>
+	/// <summary> A UI label: keeps its text (null reads back as "") and alignment. </summary>
 	public class Text : MaskableGraphic
 	{
 		private string m_Text = string.Empty;
-		private int m_FontSize = 14;
 		private TextAnchor m_Alignment = TextAnchor.UpperLeft;
 
 		public Text()

@@ -9,9 +9,7 @@ namespace UnityEngine.UI
 	[Serializable]
 	public struct SpriteState
 	{
-		private Sprite m_HighlightedSprite;
 		private Sprite m_PressedSprite;
-		private Sprite m_SelectedSprite;
 		private Sprite m_DisabledSprite;
 
 		public Sprite pressedSprite
