@@ -43,6 +43,7 @@ public static class Ads
 	public static void ShowRewardedAd(adType type)
 	{
 		SetListeners();
+		rewardType = type;
 		if (!HZIncentivizedAd.IsAvailable() || Application.internetReachability == NetworkReachability.NotReachable)
 		{
 			Debug.Log("Ads: no rewarded ad ready for " + type);
@@ -52,7 +53,6 @@ public static class Ads
 			return;
 		}
 		Debug.Log("Ads: rewarded ad for " + type);
-		rewardType = type;
 		rewardPending = true;
 		HZIncentivizedAd.Show();
 	}
@@ -129,6 +129,9 @@ public static class Ads
 		Debug.Log("Ads: rewarded ad not completed, no reward");
 		if (The.guiControl != null)
 			The.guiControl.EnableInteractivity();
+		// The lucky find waits for its double; without it the plain Collect is given back.
+		if (rewardType == adType.luckyDouble && The.luckyFindScreen != null)
+			The.luckyFindScreen.collecting = false;
 	}
 
 	static void OnInterstitialEvent(string state, string tag)

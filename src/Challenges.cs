@@ -43,6 +43,7 @@ public class Challenges : MonoBehaviour
                 The.guiControl.shopMenu.UnlockSkin(current);
                 The.guiControl.mainScreen.shopExclamationMark.SetActive(true);
                 this.unlockedShips.Add(current);
+                The.guiControl.ShowCallengeComplete();
             }
         }
     }

@@ -596,7 +596,7 @@ public class GuiControl : MonoBehaviour
 
 	public void CancelQuit()
 	{
-		MenuScreen.Close("ExitPopup");
+		MenuScreen.GetByName("ExitPopup").Close();
 	}
 
 	public void ShowPrivacyInfo()
@@ -624,6 +624,7 @@ public class GuiControl : MonoBehaviour
 
 	public void ShowCallengeComplete()
 	{
+		The.gameCamera.ChallengeCompleteEffects();
 	}
 
 	public void HideProgressBar()
@@ -902,9 +903,9 @@ public class GuiControl : MonoBehaviour
 	/// </summary>
 	public void DoDoublePoints ()
 	{
-		// Adds the plain score to the total, then sets score to the doubled amount. The doubled
-		// amount is the later flown and counted value, not an extra credit.
-		Var.totalScore += Var.score;
+		// The game over already added the plain score to the total; this adds the rest of the
+		// doubled amount, then sets score to it for the flown and counted coins.
+		Var.totalScore += GetDoubleScoreAmount() - Var.score;
 		Var.score = GetDoubleScoreAmount();
 		Analytics.CustomEvent ("doubleUp_complete", new Dictionary<string, object>() { { "currency", "coins" } });
 		CollectPoints(true);

@@ -22,7 +22,7 @@ public class LuckyFindScreen : MenuScreen {
 	public float minCoinReward = 50;
 	public float maxCoinReward = 200;
 
-	private bool collecting;
+	internal bool collecting;
 	private bool openingBox;
 
 	private int reward = 10;
@@ -146,7 +146,7 @@ public class LuckyFindScreen : MenuScreen {
 			return;
 		}
 		// Collecting is set before the ad so the plain collect button can't run meanwhile;
-		// CollectDoubleConfirmed clears it.
+		// CollectDoubleConfirmed clears it, or Ads when the ad fails.
 		collecting = true;
 		Ads.ShowRewardedAd (adType.luckyDouble);
 	}

@@ -47,6 +47,7 @@ public sealed class GameSession : IDisposable
 		Application.persistentDataPath = Path.GetFullPath(Data);
 		ResetStatics(typeof(Var).Assembly);
 		UnityEngine.Purchasing.UnityPurchasing.approvePurchases = false;
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		GameHost.Start(Data, seed, log);
 	}
 

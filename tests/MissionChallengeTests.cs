@@ -77,6 +77,7 @@ public class MissionChallengeTests
 		using (GameSession game = AfterTutorial(2, () => Var.flipCount = 49))
 		{
 			Race(game);
+			Assert.NotNull(The.gameCamera.transform.Find("ChallengeCompleteEffect(Clone)"));
 			// FlipperBoat asks for 50 flips; boats without a counter (gems, follows) stay locked.
 			Assert.Contains("FlipperBoat", Var.boughtShips);
 			Assert.DoesNotContain("TwitterBoat", Var.boughtShips);
@@ -140,6 +141,19 @@ public class MissionChallengeTests
 			Assert.Equal("20", The.luckyFindScreen.valueText.text);
 			game.Do("tap LuckyFind OpenBox", "wait 2", "tap LuckyFind CollectDouble", "wait 3");
 			Assert.Equal(40, Var.secondCurrency - The.missionScreen.pointsGained);
+			Assert.Contains("screens=MissionScreen", game.Do("show"));
+		}
+	}
+
+	[Fact]
+	public void ALuckyFindWhoseDoubleAdCannotBeShownGivesThePlainCollectBack()
+	{
+		using (GameSession game = AfterTutorial(1))
+		{
+			game.Do("tap GuiControl CloseMissionButton", "wait 1", "tap GuiControl StartGame", "hold");
+			Assert.True(Pilot.Fly(game, 1, () => The.gameLogic.gameState == GameState.GameOver, 40));
+			game.Do("wait 3", "tap LuckyFind OpenBox", "wait 2", "offline", "tap LuckyFind CollectDouble", "wait 1", "tap LuckyFind Collect", "wait 3");
+			Assert.Equal(20, Var.secondCurrency - The.missionScreen.pointsGained);
 			Assert.Contains("screens=MissionScreen", game.Do("show"));
 		}
 	}

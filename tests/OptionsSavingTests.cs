@@ -96,6 +96,8 @@ public class OptionsSavingTests
 			Assert.Equal("screens=MainScreen", Screens(game, "key Escape", "wait 1", "tap GuiControl OpenStoreButton", "wait 1", "key Escape", "wait 1"));
 			Assert.Equal("screens=MainScreen,ExitPopup", Screens(game, "key Escape", "wait 1"));
 			Assert.Equal("screens=MainScreen", Screens(game, "tap GuiControl CancelQuit", "wait 1"));
+			// Closing the popup keeps the menu order: back from the shop opened next returns to the main screen.
+			Assert.Equal("screens=MainScreen", Screens(game, "tap GuiControl OpenShopButton", "wait 1", "key Escape", "wait 1"));
 		}
 	}
 

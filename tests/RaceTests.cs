@@ -153,6 +153,24 @@ public class RaceTests
 			Assert.Contains("state=MainMenu screens=MainScreen coins=" + Coins(total + score), printed);
 		}
 	}
+
+	[Fact]
+	public void TheDoubleOfARunUnderItsFloorPaysTheFloorThatItsButtonShows()
+	{
+		using (GameSession game = Finished(1))
+		{
+			Var.AdRule_adForGemsPercentage = Var.AdRule_tryBoatPercentage = 0f;
+			game.Do("tap GuiControl StartGame");
+			Assert.True(Pilot.Fly(game, 0, Over, 40f, NextRockX));
+			game.Do("wait 4", "tap GuiControl CloseChallengeCompletePopup false", "wait 3");
+			// The top bar shows the coins before the run until they are collected.
+			double total = Var.totalScore - Var.score;
+			Assert.True(Var.score * 2 < 50 * Var.GetEarningsMultiplier(Var.earningLevel), "score " + Var.score);
+			Assert.Contains("DoubleAmountText: 50", game.Do("text DoubleAmountText"));
+			game.Do("tap GuiControl DoublePoints", "wait 5");
+			Assert.Equal(total + 50, Var.totalScore);
+		}
+	}
 }
 
 /// <summary> Plays the boat as a player would. </summary>
