@@ -35,6 +35,9 @@ public static class GameHost
 			if (!Execute(line))
 				break;
 		}
+		// The user leaves the app: the game saves on the pause.
+		Engine.SendApplicationFocus(false);
+		Engine.SendApplicationPause(true);
 	}
 
 	/// <summary> Runs one command; false once it is quit. </summary>
@@ -74,6 +77,10 @@ public static class GameHost
 				break;
 			case "text":
 				output.WriteLine(TextOf(words[1]));
+				break;
+			case "offline":
+			case "online":
+				Application.internetReachability = words[0] == "online" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 				break;
 			case "quit":
 				return false;

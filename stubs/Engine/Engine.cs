@@ -245,12 +245,13 @@ namespace UnityEngine
 		// ---- application events ----
 
 		/// <summary> OnApplicationPause(paused) to every enabled script on an active object. </summary>
-		internal static void SendApplicationPause(bool paused)
+		public static void SendApplicationPause(bool paused)
 		{
 			SendToRoster(s_PauseRoster, true, paused);
 		}
 
-		internal static void SendApplicationFocus(bool focus)
+		/// <summary> OnApplicationFocus(focus) likewise. </summary>
+		public static void SendApplicationFocus(bool focus)
 		{
 			SendToRoster(s_FocusRoster, false, focus);
 		}

@@ -4,7 +4,9 @@
 // $1.99, $4.99, $9.99, $19.99, $49.99, $99.99; non-consumables $2.99; subscriptions $4.99). A purchase
 // answers on the next frame: unpaid (OnPurchaseFailed, PaymentDeclined) unless a test's own call set
 // UnityPurchasing.approvePurchases, and then ProcessPurchase gets the product with a Google Play style
-// receipt (a non-consumable already owned answers DuplicateTransaction).
+// receipt (a non-consumable already owned answers DuplicateTransaction). Before the answer the billing sheet
+// comes over the game and goes, as on a phone: OnApplicationFocus(false), OnApplicationPause(true), then
+// OnApplicationPause(false) and OnApplicationFocus(true).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -307,6 +309,10 @@ namespace UnityEngine.Purchasing
 
 		void Purchase(Product product)
 		{
+			Engine.SendApplicationFocus(false);
+			Engine.SendApplicationPause(true);
+			Engine.SendApplicationPause(false);
+			Engine.SendApplicationFocus(true);
 			if (product == null || products.WithID(product.definition.id) != product || !product.availableToPurchase)
 			{
 				Debug.Log("UnityPurchasing: product unavailable");
