@@ -59,10 +59,7 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			Engine.Write("OpenURL: " + url);
-			Engine.SendApplicationFocus(false);
-			Engine.SendApplicationPause(true);
-			Engine.SendApplicationPause(false);
-			Engine.SendApplicationFocus(true);
+			Engine.SendAwayAndBack();
 		}
 
 		public static void Quit()

@@ -256,6 +256,15 @@ namespace UnityEngine
 			SendToRoster(s_FocusRoster, false, focus);
 		}
 
+		/// <summary> Another screen comes over the app and goes: focus lost, paused, resumed, focus back. </summary>
+		internal static void SendAwayAndBack()
+		{
+			SendApplicationFocus(false);
+			SendApplicationPause(true);
+			SendApplicationPause(false);
+			SendApplicationFocus(true);
+		}
+
 		// ---- tests ----
 
 		/// <summary>

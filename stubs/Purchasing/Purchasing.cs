@@ -309,10 +309,7 @@ namespace UnityEngine.Purchasing
 
 		void Purchase(Product product)
 		{
-			Engine.SendApplicationFocus(false);
-			Engine.SendApplicationPause(true);
-			Engine.SendApplicationPause(false);
-			Engine.SendApplicationFocus(true);
+			Engine.SendAwayAndBack();
 			if (product == null || products.WithID(product.definition.id) != product || !product.availableToPurchase)
 			{
 				Debug.Log("UnityPurchasing: product unavailable");
