@@ -158,7 +158,6 @@ public static class UiScene
 	static void BuildInGame(Transform root)
 	{
 		MenuScreen screen = MakeScreen<MenuScreen>("InGame", root, true, true);
-		MenuStartPaths(screen.transform);
 	}
 
 	// ------------------------------------------------------------------ game over
@@ -167,7 +166,6 @@ public static class UiScene
 	{
 		MenuScreen screen = MakeScreen<MenuScreen>("GameOver", root, true, true);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 
 		RectTransform contents = Rect("Contents", t);
 		gui.gameOverContents = contents;
@@ -278,7 +276,6 @@ public static class UiScene
 	{
 		StoreScreen screen = MakeScreen<StoreScreen>("Store", root, true, true);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 		screen.title = Label("Title", t, "Store");
 		Btn("StoreBackButton", t, gui.CloseShopButton);
 
@@ -482,7 +479,6 @@ public static class UiScene
 	{
 		ShopMenu screen = MakeScreen<ShopMenu>("Shop", root, true, true);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 		Label("Title", t, "Boats");
 		screen.description = Label("ShipDescription", t, "");
 		screen.shipCountText = Label("ShipCount", t, "");
@@ -595,7 +591,6 @@ public static class UiScene
 	{
 		MissionScreen screen = MakeScreen<MissionScreen>("MissionScreen", root, true, true);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 		screen.titleText = Label("MissionTitle", t, "Daily missions");
 		screen.bottomText = Label("MissionCountdown", t, "");
 		screen.backButton = Btn("MissionBackButton", t, gui.CloseMissionButton);
@@ -649,7 +644,6 @@ public static class UiScene
 	{
 		OptionsMenu screen = MakeScreen<OptionsMenu>("Options", root, true, false);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 		RectTransform contents = Rect("Contents", Rect("Popup", t));
 		Label("Title", Rect("Header", contents), "Settings");
 		Btn("OptionsCloseButton", contents, gui.CloseOptionsButton);
@@ -707,7 +701,6 @@ public static class UiScene
 	{
 		LuckyFindScreen screen = MakeScreen<LuckyFindScreen>("LuckyFind", root, true, true);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 		Label("Title", t, "Lucky find!");
 
 		// The closed box covers the screen until it is tapped.
@@ -759,7 +752,6 @@ public static class UiScene
 	{
 		MenuScreen screen = MakeScreen<MenuScreen>("ChallengeCompletePopup", root, true, true);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 		screen.title = Label("UnlockedBoatTitle", t, "New boat unlocked!");
 		RectTransform shipPos = Rect("UnlockedShipPos", t);
 		gui.challangeCompleteShipPos = shipPos;
@@ -784,7 +776,6 @@ public static class UiScene
 	{
 		DuckyPopup screen = MakeScreen<DuckyPopup>("SpecialBoatPopup", root, true, true);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 		screen.title = Label("SpecialBoatTitle", t, "Special boat");
 		screen.gradient = Img("SpecialBoatGradient", t, "Gradient").gameObject;
 		RectTransform graphics = Rect("SpecialBoatGraphics", t);
@@ -822,7 +813,6 @@ public static class UiScene
 		// Back reopens it); out of the menu order, so the back button closes it.
 		OfferPopup screen = MakeScreen<OfferPopup>("OfferPopup", root, true, false);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 		CanvasGroup contents = Ui<CanvasGroup>("OfferContents", t);
 		screen.contentCanvasGroup = contents;
 		Transform c = contents.transform;
@@ -843,7 +833,6 @@ public static class UiScene
 	static void BuildIntegrationLoading(Transform root, GuiControl gui)
 	{
 		MenuScreen screen = MakeScreen<MenuScreen>("IntegrationLoading", root, false, false);
-		MenuStartPaths(screen.transform);
 		Img("Spinner", screen.transform, "Spinner");
 		gui.integrationBlockerText = Label("BlockerText", screen.transform, "");
 	}
@@ -851,7 +840,6 @@ public static class UiScene
 	static void BuildErrorPopup(Transform root, GuiControl gui)
 	{
 		MenuScreen screen = MakeScreen<MenuScreen>("ErrorPopup", root, false, false);
-		MenuStartPaths(screen.transform);
 		gui.errorText = Label("ErrorText", screen.transform, "");
 		Purchaser purchaser = UnityEngine.Object.FindObjectOfType<Purchaser>();
 		Btn("ErrorOkButton", screen.transform, () =>
@@ -866,7 +854,6 @@ public static class UiScene
 	static void BuildExitPopup(Transform root, GuiControl gui)
 	{
 		MenuScreen screen = MakeScreen<MenuScreen>("ExitPopup", root, false, false);
-		MenuStartPaths(screen.transform);
 		Label("ExitText", screen.transform, "Quit the game?");
 		Btn("ExitYesButton", screen.transform, gui.CloseGame);
 		Btn("ExitNoButton", screen.transform, gui.CancelQuit);
@@ -876,7 +863,6 @@ public static class UiScene
 	{
 		RateUs screen = MakeScreen<RateUs>("RateUs", root, true, true);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 		Label("Title", t, "Do you like the game?");
 		screen.description = Label("description", t, "Tap the stars to rate");
 		screen.fullStar = Art("Star full");
@@ -911,7 +897,6 @@ public static class UiScene
 	static void BuildRevivePopup(Transform root, GuiControl gui)
 	{
 		MenuScreen screen = MakeScreen<MenuScreen>("RevivePopup", root, false, false);
-		MenuStartPaths(screen.transform);
 		Image bar = Img("ReviveBar", screen.transform, "Bar");
 		bar.type = Image.Type.Filled;
 		bar.fillAmount = 1f;
@@ -923,7 +908,6 @@ public static class UiScene
 	static void BuildPowerUpPopup(Transform root, GuiControl gui)
 	{
 		MenuScreen screen = MakeScreen<MenuScreen>("PowerUpPopup", root, false, false);
-		MenuStartPaths(screen.transform);
 		screen.title = Label("PowerUpTitle", screen.transform, "Safe race");
 		screen.description = Label("PowerUpDescription", screen.transform, "A boat with the Unsinkable power flips back over instead of sinking.");
 		Btn("PowerUpCloseButton", screen.transform, gui.CloseUnsinkablePopup);
@@ -934,7 +918,6 @@ public static class UiScene
 	{
 		MenuScreen screen = MakeScreen<MenuScreen>("OfflineCoins", root, false, false);
 		Transform t = screen.transform;
-		MenuStartPaths(t);
 		screen.title = Label("OfflineCoinsTitle", t, "While you were away");
 		Text gained = Label("OfflinePointsGained", t, "0");
 		Transform coin = Img("OfflineCoin", t, "Coin").transform;
@@ -1194,32 +1177,6 @@ public static class UiScene
 		screen.autoOrder = autoOrder;
 		go.SetActive(false);
 		return screen;
-	}
-
-	/// <summary>
-	/// MenuScreen.Start (run by every screen: MainMenu and LuckyFindScreen call it, OptionsMenu calls it
-	/// from Awake, the others inherit it) looks up the main menu's bottom buttons, upgrade titles,
-	/// tap-to-start line and booster button under its own screen and sets their labels. The main menu has
-	/// them for real; every other screen carries the same paths, hidden, so that lookup finds them.
-	/// </summary>
-	static void MenuStartPaths(Transform screen)
-	{
-		RectTransform buttons = Rect("Buttons", screen);
-		Rect("LeaderboardHolder", buttons);
-		Label("Text", Rect("Contents", Rect("StoreButtonHolder", buttons)), "");
-		Label("Text", Rect("Contents", Rect("MissionButtonHolder", buttons)), "");
-		Label("Text", Rect("Contents", Rect("ShipButtonHolder", buttons)), "");
-		buttons.gameObject.SetActive(false);
-		RectTransform upgrades = Rect("UpgradesPanel", screen);
-		Label("Title", Rect("Earnings", upgrades), "");
-		Label("Title", Rect("Boost", upgrades), "");
-		upgrades.gameObject.SetActive(false);
-		RectTransform tutorial = Rect("ingame tutorial", screen);
-		Label("Text", Rect("Line", tutorial), "");
-		tutorial.gameObject.SetActive(false);
-		RectTransform booster = Rect("BoosterButtonHolder", screen);
-		Label("Text", Rect("Contents", booster), "");
-		booster.gameObject.SetActive(false);
 	}
 
 	/// <summary> A GameEffect prefab that removes itself once its short particle burst is over. </summary>

@@ -297,6 +297,8 @@ public class BotBoat : Pawn
     public override void Landing()
     {
         base.Landing();
+        this.flipping = false;
+        this.completingFlip = false;
         this.ChangeDir();
         this.DetectCeiling();
     }

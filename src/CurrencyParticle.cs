@@ -128,7 +128,10 @@ public class CurrencyParticle : MonoBehaviour
                 }
         }
         // The shadow uses the same sprite as the coin.
-        this.shadowImage.sprite = this.image.sprite;
+        if (this.shadowImage)
+        {
+            this.shadowImage.sprite = this.image.sprite;
+        }
     }
 
     private void Start()

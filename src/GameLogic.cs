@@ -70,9 +70,9 @@ public class GameLogic : MonoBehaviour
         {
             allCoinsCollected = false;
         }
-        // Compares day of year only, so the same day in a later year counts as no new day.
+        // The same day of the year in another year is a new day too.
         Int32 newDay = DateTime.Now.DayOfYear;
-        if (Var.lastDay != newDay)
+        if (Var.lastDay != newDay || Var.currentYear != DateTime.Now.Year)
         {
             NewDayDetected();
         }

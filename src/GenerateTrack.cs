@@ -417,11 +417,11 @@ public class GenerateTrack : MonoBehaviour
                     isGenerated = true;
                     CoinSpawner shape = null;
 
-                    // Picks again until the shape differs from the previous jump's; with only one
-                    // shape in the array this loop never ends.
+                    // Picks again until the shape differs from the previous jump's; a single shape
+                    // is used every time.
                     while (shape == null) {
                         shape = coinShapes[Random.Range(0, coinShapes.Length)];
-                        if (previousCoinShapeName == shape.name) { // prevent same shape
+                        if (previousCoinShapeName == shape.name && coinShapes.Length > 1) { // prevent same shape
                             shape = null;
                         }
                     }

@@ -1910,7 +1910,7 @@ public class GuiControl : MonoBehaviour
 					closePerfectID = LeanTween.delayedCall (0.8f, () => {
 						LeanTween.value (gameObject, val => {
 							perfectText.GetComponent<CanvasGroup> ().alpha = val;
-						}, followPopup.alpha, 0f, 0.2f).setEaseInQuad ();
+						}, perfectText.GetComponent<CanvasGroup> ().alpha, 0f, 0.2f).setEaseInQuad ();
 					}).id;
 				}
 				break;
@@ -1928,7 +1928,7 @@ public class GuiControl : MonoBehaviour
 					LeanTween.value(gameObject, val => 
 					{
 						perfectText.GetComponent<CanvasGroup>().alpha = val;
-					}, followPopup.alpha, 0f, 0.2f).setEaseInQuad();
+					}, perfectText.GetComponent<CanvasGroup>().alpha, 0f, 0.2f).setEaseInQuad();
 				}).id;
 				break;
 			case FollowMessage.FlipCount:

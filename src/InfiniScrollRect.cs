@@ -185,7 +185,7 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 					}
 				}
 
-				if (Input.GetMouseButtonUp (0))
+				if (!Input.GetMouseButton (0))
 					Release ();
 			}
 			else
@@ -569,9 +569,9 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 
 	private IEnumerator ScrollToElementCoroutine (int targetIndex, float spinDuration, float spinDistance, float delay)
 	{
+		scrollingAnimation = true;
 		yield return new WaitForSeconds (0.1f);
 
-		scrollingAnimation = true;
 		scrollSpeed = 0;
 		JumpToElement (targetIndex);
 		scrollingAnimOffset = spinDistance;
@@ -614,6 +614,7 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 			return;
 
 		grabbed = false;
+		touching = false;
 	}
 
 	/// <summary>

@@ -13,8 +13,9 @@ public class Item : MonoBehaviour {
 	
 	void FixedUpdate () {
 		// Collection is by distance to the player, not by collider; distanceCollecting suppresses
-		// this check.
+		// this check, and is set here so that the item is collected once.
 		if(!distanceCollecting && Vector3.Distance (transform.position, The.player.transform.position) < radius) {
+			distanceCollecting = true;
 			Collect ();
 		}
 

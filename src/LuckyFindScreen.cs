@@ -76,7 +76,7 @@ public class LuckyFindScreen : MenuScreen {
 		} else if (Var.secondCurrencyRecievedDaily + Var.minSecondReward < Var.maxDailySecondCurrency && Random.value > .5f) {
 			rewardType = RewardType.secondCurrency;
 			// Random gem amount rounded to tens and capped at the remaining daily allowance.
-			reward = (int)Mathf.Min (Var.maxDailySecondCurrency - Var.secondCurrencyRecievedDaily, Mathf.Round (Random.Range (Var.minSecondReward, Var.maxSecondReward)) / 10f) * 10;
+			reward = (int)Mathf.Min (Var.maxDailySecondCurrency - Var.secondCurrencyRecievedDaily, Mathf.Round (Random.Range (Var.minSecondReward, Var.maxSecondReward) / 10f) * 10);
 
 			Analytics.CustomEvent ("doubleUp_shown", new Dictionary<string, object> {
 				{ "currency", "gems" }
@@ -84,7 +84,7 @@ public class LuckyFindScreen : MenuScreen {
 
 		} else if (Var.secondCurrencyRecievedDaily + Var.minSecondReward > Var.maxDailySecondCurrency && Random.value * 100f < Var.luckyFindExtraGemsChance) {
 			rewardType = RewardType.secondCurrency;
-			reward = (int)(Mathf.Round (UnityEngine.Random.Range (5, 10)) / 5f) * 5;
+			reward = (int)(Mathf.Round (UnityEngine.Random.Range (5, 11)) / 5f) * 5;
 
 			Analytics.CustomEvent ("doubleUp_shown", new Dictionary<string, object> {
 				{ "currency", "gems" }
@@ -192,7 +192,7 @@ public class LuckyFindScreen : MenuScreen {
 		while (t < 1) {
 
 			// The counter reaches the final value in half a second.
-			t += Time.deltaTime / .5f ;
+			t += Time.unscaledDeltaTime / .5f ;
 
 			add = System.Math.Round (Mathf.Lerp ((float)current, (float)(toAdd + current), t));
 

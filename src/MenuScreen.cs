@@ -47,17 +47,20 @@ public class MenuScreen : MonoBehaviour {
 
 	// Use this for initialization
 	public virtual void Start () {
-        // Start expects these child paths to exist. It hides two holders and overwrites the listed
+        // These child paths are the main menu's. It hides two holders and overwrites the listed
         // labels with fixed text.
-        transform.Find("Buttons/LeaderboardHolder").gameObject.SetActive(false);
-        transform.Find("Buttons/StoreButtonHolder").gameObject.SetActive(false);
-        transform.Find("Buttons/MissionButtonHolder/Contents/Text").GetComponent<Text>().text = "任务";
-        transform.Find("Buttons/StoreButtonHolder/Contents/Text").GetComponent<Text>().text = "商店";
-        transform.Find("Buttons/ShipButtonHolder/Contents/Text").GetComponent<Text>().text = "船舰";
-        transform.Find("UpgradesPanel/Earnings/Title").GetComponent<Text>().text = "金币加成";
-        transform.Find("UpgradesPanel/Boost/Title").GetComponent<Text>().text = "速度加成";
-        transform.Find("ingame tutorial/Line/Text").GetComponent<Text>().text = "点击开始";
-        transform.Find("BoosterButtonHolder/Contents/Text").GetComponent<Text>().text = "安全竞赛";
+        if (this is MainMenu)
+        {
+            transform.Find("Buttons/LeaderboardHolder").gameObject.SetActive(false);
+            transform.Find("Buttons/StoreButtonHolder").gameObject.SetActive(false);
+            transform.Find("Buttons/MissionButtonHolder/Contents/Text").GetComponent<Text>().text = "任务";
+            transform.Find("Buttons/StoreButtonHolder/Contents/Text").GetComponent<Text>().text = "商店";
+            transform.Find("Buttons/ShipButtonHolder/Contents/Text").GetComponent<Text>().text = "船舰";
+            transform.Find("UpgradesPanel/Earnings/Title").GetComponent<Text>().text = "金币加成";
+            transform.Find("UpgradesPanel/Boost/Title").GetComponent<Text>().text = "速度加成";
+            transform.Find("ingame tutorial/Line/Text").GetComponent<Text>().text = "点击开始";
+            transform.Find("BoosterButtonHolder/Contents/Text").GetComponent<Text>().text = "安全竞赛";
+        }
         
 		if (autoOpen)
 		{

@@ -86,7 +86,7 @@ public class MissionObjectUI : MonoBehaviour {
 		while (t < 1f) {
 			var lerpVal = Mathf.Lerp(oldVal, newVal, The.missionScreen.curve.Evaluate(t));
 			SetDistanceSlider(lerpVal, maximumSlider);
-			t += Time.deltaTime / The.missionScreen.animTime;
+			t += Time.unscaledDeltaTime / The.missionScreen.animTime;
 			yield return null;
 		}
 		if (challangeCurrentValue >= challangeCompleteValue && !complete) {
@@ -94,7 +94,7 @@ public class MissionObjectUI : MonoBehaviour {
 			Var.secondCurrency += (reward);
 			The.missionScreen.pointsGained += reward;
 			StartCoroutine(The.missionScreen.CoinFlyEffect(gemIcon.transform.position, reward));
-			yield return new WaitForSeconds(2f);
+			yield return new WaitForSecondsRealtime(2f);
 			SetCompletionState();
 
 			var set = "mission_completed";

@@ -28,7 +28,7 @@ public class OfflineBonus : MonoBehaviour
     {
         var currentDay = DateTime.Now.DayOfYear;
 
-        if (currentDay == Var.lastDay)
+        if (currentDay == Var.lastDay && DateTime.Now.Year == Var.currentYear)
         {
             return;
         }

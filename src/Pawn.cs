@@ -962,7 +962,7 @@ public class Pawn : MonoBehaviour
 
 		// The crown is hidden after 0.25 seconds so the Disable animation can play; the tween is
 		// cancelled in OnDestroy.
-		LeanTween.delayedCall(0.25f, () =>
+		LeanTween.delayedCall(gameObject, 0.25f, () =>
 		{
 			crown.gameObject.SetActive(false);
 		});
@@ -1030,9 +1030,8 @@ public class Pawn : MonoBehaviour
 					force = Vector3.Normalize(new Vector3(0, 0, -3) + new Vector3(3, 0, 0));
 				}
 			}
-			// Mathf.Clamp(value, min, max) is given 12 as the value, so the result is always
-			// between 25 and the relative speed, never below 25; e.g. a speed of 40 gives 25 and a
-			// speed of 10 gives 12.
+			// Mathf.Clamp(value, min, max) is given 12 as the value, so the power is always 25
+			// whatever the impact speed.
 			var power = Mathf.Clamp(12, 25, magnitude);
 			rb.velocity = Vector3.zero;
 			rb.AddForce(force * 2.25f * power);

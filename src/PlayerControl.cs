@@ -85,7 +85,7 @@ public class PlayerControl : Pawn
 			midAirSource.source.enabled = inAir && The.gameLogic.gameState != GameState.GameOver && The.gameLogic.gameState != GameState.GameOverCoinsCollected;
 			midAirVolume = 0.1f + Mathf.Clamp(Mathf.Abs(rb.velocity.y) * 0.01f, 0f, 0.4f);
 		}
-		if (midAirSource.source.enabled)
+		if (midAirSource.source && midAirSource.source.enabled)
 		{
 			midAirSource.volume = midAirVolume * Time.timeScale;
 		}
@@ -734,7 +734,7 @@ public class PlayerControl : Pawn
 		{
 			canStartRot = true;
 			rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
-			rb.angularVelocity = Vector3.one;
+			rb.angularVelocity = Vector3.zero;
 			if (canFlip)
 			{
 				float backDistance = 0f;

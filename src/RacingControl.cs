@@ -19,12 +19,12 @@ public class RacingControl : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        The.player.SetPosition(1 + racerCount);
-
         if(!Var.tutorialCompleted)
         {
             racerCount = 0;
         }
+
+        The.player.SetPosition(1 + racerCount);
     }
 
     public void GenerateRacer(Vector3 position)

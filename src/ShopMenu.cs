@@ -72,7 +72,7 @@ public class ShopMenu : MenuScreen
             UIShipSkin skin = scrollRect.closestElement.gameObject.GetComponent<UIShipSkin>();
             // Skins are matched by name, so info is refreshed only when the centred ship changes
             // and not every frame.
-            if (!currentSkin || skin.skin.name != currentSkin.name)
+            if (!currentSkin || !currentUISkin || skin.skin.name != currentSkin.name)
             {
                 currentUISkin = skin;
                 currentSkin = skin.skin;

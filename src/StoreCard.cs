@@ -116,6 +116,14 @@ public class StoreCard : MonoBehaviour
             return;
         }
 
+        // The copies that materials made for the old boat's renderers go with that boat.
+        foreach (var rend in rends)
+        {
+            foreach (var material in rend.materials)
+            {
+                Destroy(material);
+            }
+        }
         rends.Clear();
         gemsRewardHolder.gameObject.SetActive(false);
         rewardSeperator.SetActive(false);
@@ -409,6 +417,12 @@ public class StoreCard : MonoBehaviour
                 }
             }
         }
+    }
+
+    private void OnDisable()
+    {
+        // Disabling the card stops the countdown, so LateUpdate starts it again once enabled.
+        timerCoroutine = null;
     }
 
     private string GetPriceText()

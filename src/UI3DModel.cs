@@ -27,11 +27,10 @@ public class UI3DModel : MonoBehaviour
             {
                 if (rend != null)
                 {
-                    // A new Material is built on every renderer each frame, so the faded value is
-                    // not written into the shared asset.
-                    var mat = new Material(rend.sharedMaterial);
+                    // The renderer's own copy of its material is faded, so the faded value is not
+                    // written into the shared asset.
+                    var mat = rend.material;
                     mat.SetFloat("_Visibility", finalMultiplier);
-                    rend.sharedMaterial = mat;
                 }
             }
         }

@@ -214,15 +214,14 @@ public class UpgradeButton : MonoBehaviour
                 break;
             case UpgradeType.FuelCapacity:
                 Audio.PlayClip(The.sound.upgradeSounds[0]);
+                Var.boostLevel++;
                 break;
             case UpgradeType.FlipBoost:
                 Audio.PlayClip(The.sound.upgradeSounds[0]);
                 Var.boostLevel++;
                 // The count is capped at 5 however many upgrades are bought.
                 Var.timesUpgradedInLevel = Mathf.Min(Var.timesUpgradedInLevel + 1, 5);
-				// This is logged under the same progression name as the earnings upgrade, with the
-				// boost level.
-				GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete,"Coin Value Upgraded", Var.boostLevel);
+				GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete,"Flip Boost Upgraded", Var.boostLevel);
                 if (fromAd) Analytics.CustomEvent("upgradeAd_complete", new Dictionary<string, object> { { "type", "flip boost" }, { "level", Var.boostLevel } });
                 else Analytics.CustomEvent("upgrade_purchased", new Dictionary<string, object> { { "type", "flip boost" }, { "level", Var.boostLevel } });
                 break;

@@ -315,8 +315,15 @@ public class Var
 
 
             FileStream file = File.Open(savePath, FileMode.Open);
-            SaveData data = (SaveData)bformatter.Deserialize(file);
-            data.ApplyData();
+            try
+            {
+                SaveData data = (SaveData)bformatter.Deserialize(file);
+                data.ApplyData();
+            }
+            catch
+            {
+                // An unreadable save keeps the values in memory; the next save replaces it.
+            }
             file.Close();
         }
         else
@@ -459,18 +466,24 @@ public class Var
 
     public static void LoadShopData()
     {
-        // The stored list replaces boughtShips as it is. Without a file, only the default ship is
-        // owned.
+        // The stored list replaces boughtShips as it is. Without a file, or with one that cannot be
+        // read, only the default ship is owned.
         if (File.Exists(Application.persistentDataPath + shopSaveString))
         {
             BinaryFormatter bformatter = new BinaryFormatter();
 
 
             FileStream file = File.Open(Application.persistentDataPath + shopSaveString, FileMode.Open);
-            ShopData data = (ShopData)bformatter.Deserialize(file);
+            try
+            {
+                ShopData data = (ShopData)bformatter.Deserialize(file);
+                boughtShips = data.boughtShips;
+            }
+            catch
+            {
+                ClearShips();
+            }
             file.Close();
-
-            boughtShips = data.boughtShips;
         }
         else
         {

@@ -24,7 +24,7 @@ public class RaceTests
 	[Fact]
 	public void ARaceWonAtTheFinishLinePaysItsBonusAndItsCollectRaisesTheLevelAndLengthensTheTrack()
 	{
-		using (GameSession game = Finished(2, () => Var.totalScore = 1000))
+		using (GameSession game = Finished(5, () => Var.totalScore = 1000))
 		{
 			PlayerControl player = The.player;
 			game.Do("tap GuiControl StartGame", "wait 0.5");

@@ -193,7 +193,12 @@ public class LeanTween
 
 	public static LTDescr delayedCall(float delayTime, Action callback)
 	{
-		LTDescr tween = Add(LTDescr.Kind.Call, null, delayTime);
+		return delayedCall(null, delayTime, callback);
+	}
+
+	public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback)
+	{
+		LTDescr tween = Add(LTDescr.Kind.Call, gameObject, delayTime);
 		tween.onComplete = callback;
 		return tween;
 	}
@@ -231,7 +236,7 @@ public class LeanTween
 		lastId++;
 		LTDescr tween = new LTDescr(lastId, kind);
 		tween.target = gameObject;
-		tween.hasTarget = kind != LTDescr.Kind.Call;
+		tween.hasTarget = kind != LTDescr.Kind.Call || !object.ReferenceEquals(gameObject, null);
 		tween.time = time;
 		tween.frameMade = Time.frameCount;
 		if (tween.hasTarget && gameObject == null)
