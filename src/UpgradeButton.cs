@@ -34,7 +34,7 @@ public class UpgradeButton : MonoBehaviour
     double price;
     bool hasFreeUpgrade;
     bool hasUpgradeGraphic;
-    bool isOpenShop;
+    bool isOpenShop = true;
 
     void Awake()
     {
