@@ -851,7 +851,7 @@ public class GuiControl : MonoBehaviour
 			float t = 0f;
 			while (t < 1f)
 			{
-				t += Time.deltaTime / 0.5f;
+				t += Time.unscaledDeltaTime / 0.5f;
 				// Counts the top-bar coins from the pre-run total up to the new total over 0.5
 				// seconds.
 				double value = System.Math.Round(Mathf.Lerp((float)(Var.totalScore - Var.score), (float)Var.totalScore, t));

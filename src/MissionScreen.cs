@@ -168,7 +168,7 @@ public class MissionScreen : MenuScreen {
 				valuesChanged = true;
 			}
 		}
-		yield return new WaitForSeconds(.1f);
+		yield return new WaitForSecondsRealtime(.1f);
 		// Completed missions get a longer pause so the gem fly and completion state finish before
 		// the next bar.
 		if (valuesChanged) {
@@ -176,14 +176,14 @@ public class MissionScreen : MenuScreen {
 				if (m.challangeCurrentValue > m.challangeOldValue) {
 					m.AnimateBar();
 					if (m.challangeCurrentValue >= m.challangeCompleteValue) {
-						yield return new WaitForSeconds(animTime + 1.5f);
+						yield return new WaitForSecondsRealtime(animTime + 1.5f);
 					}
 					else {
-						yield return new WaitForSeconds(animTime + .2f);
+						yield return new WaitForSecondsRealtime(animTime + .2f);
 					}
 				}
 			}
-			yield return new WaitForSeconds(.1f);
+			yield return new WaitForSecondsRealtime(.1f);
 		}
 		// The close button appears only after all animations, so the player cannot leave
 		// mid-payout.
@@ -234,7 +234,7 @@ public class MissionScreen : MenuScreen {
 		yield return new WaitForSecondsRealtime(1);
 		var t = 0f;
 		while (t < 1f) {
-			t += Time.deltaTime / .5f;
+			t += Time.unscaledDeltaTime / .5f;
 			// Counts up from the balance before this screen's rewards to the current balance, over
 			// 0.5 s.
 			var lerpTarg = System.Math.Round(Mathf.Lerp((Var.secondCurrency - pointsGained), (Var.secondCurrency), t));

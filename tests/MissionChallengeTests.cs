@@ -49,7 +49,11 @@ public class MissionChallengeTests
 			Assert.Equal(1, Var.missionsSeen);
 			Assert.StartsWith("TotalFlips 4/5,", Missions());
 			Race(game);
+			// The bars fill and pay while the game's time is stopped (as a promotion stops it).
+			Assert.True(game.RunUntil(() => The.missionScreen.open, 6));
+			UnityEngine.Time.timeScale = 0f;
 			game.Do("wait 6");
+			UnityEngine.Time.timeScale = 1f;
 			Assert.Contains("screens=MissionScreen", game.Do("show"));
 			Assert.StartsWith("TotalFlips 5/5 done,", Missions());
 			Assert.Equal("5/5", The.missionScreen.missions[0].completionPercent.text);
@@ -152,7 +156,13 @@ public class MissionChallengeTests
 		{
 			game.Do("tap GuiControl CloseMissionButton", "wait 1", "tap GuiControl StartGame", "hold");
 			Assert.True(Pilot.Fly(game, 1, () => The.gameLogic.gameState == GameState.GameOver, 40));
-			game.Do("wait 3", "tap LuckyFind OpenBox", "wait 2", "offline", "tap LuckyFind CollectDouble", "wait 1", "tap LuckyFind Collect", "wait 3");
+			game.Do("wait 3", "tap LuckyFind OpenBox", "wait 2", "offline", "tap LuckyFind CollectDouble", "wait 1");
+			// Collected while the game's time is stopped (as a promotion stops it), the screen still ends.
+			UnityEngine.Time.timeScale = 0f;
+			game.Do("tap LuckyFind Collect", "wait 3");
+			Assert.False(The.luckyFindScreen.open);
+			UnityEngine.Time.timeScale = 1f;
+			game.Do("wait 3");
 			Assert.Equal(20, Var.secondCurrency - The.missionScreen.pointsGained);
 			Assert.Contains("screens=MissionScreen", game.Do("show"));
 		}

@@ -69,6 +69,19 @@ public class RaceTests
 	}
 
 	[Fact]
+	public void ABoatWithoutAMidAirSoundStillSpeedsUpAndFlips()
+	{
+		using (GameSession game = Finished(5))
+		{
+			PlayerControl player = The.player;
+			player.midAirSource.source = null;
+			game.Do("tap GuiControl StartGame", "hold", "wait 0.1");
+			Assert.Equal(player.fastSpeed, player.speed);
+			Assert.True(Pilot.Fly(game, 1, () => player.totalFlipCount > 0, 20f));
+		}
+	}
+
+	[Fact]
 	public void ARaceFinishedBehindALeaderIsLostWithThatPlacesBonusAndKeepsTheLevel()
 	{
 		using (GameSession game = Finished(2))
@@ -147,6 +160,8 @@ public class RaceTests
 			Assert.Contains("state=GameOver/Crash screens=GameOver", printed);
 			Assert.Equal(0, Var.interstitialCount);
 			Assert.True(The.guiControl.GameOverDoubleButton.gameObject.activeSelf);
+			// Coins that fly without a shadow (which they may) still reach the total.
+			The.guiControl.currencyParticle.shadowImage = null;
 			printed = game.Do("tap GuiControl DoublePoints", "wait 5", "show");
 			Assert.Contains("Ads: reward for doublePoints", printed);
 			Assert.Equal(2, game.Log.Split("showing interstitial").Length);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine.Purchasing;
@@ -89,6 +90,35 @@ public class ShopStoreTests : IDisposable
 			Assert.Contains("OpenURL: http://twitter.com/", printed);
 			Assert.Contains("ShipDescription: Ship unlocked!", printed);
 			Assert.Contains("TwitterBoat", Var.boughtShips);
+		}
+	}
+
+	[Fact]
+	public void TheBoatListFollowsOnlyTheFingerOnItAndItsDotFindsTheBoatAgainOnReopening()
+	{
+		using (GameSession game = AfterTutorial())
+		{
+			// Closed and opened again on the same boat, the dot under the list still marks it (the first place).
+			game.Do("tap GuiControl OpenShopButton", "wait 1", "key Escape", "wait 1", "tap GuiControl OpenShopButton", "wait 2");
+			Assert.True(The.guiControl.shopMenu.positionDot.anchoredPosition.x > 0f);
+
+			// Lifted on any frame, whether a fixed step runs in it or not (13 frames a try, 5 fixed steps in 6 frames), the list lets go.
+			InfiniScrollRect list = The.guiControl.shopMenu.scrollRect;
+			for (int i = 0; i < 6; i++)
+			{
+				game.Do("hold");
+				list.OnPointerDown(null);
+				game.Do("drag 200", "release", "wait " + (10 / 60f).ToString(CultureInfo.InvariantCulture));
+				Assert.False(list.grabbed);
+			}
+
+			// A tap somewhere else starts where it lands: the list stays on its boat.
+			game.Do("wait 3", "drag -1200");
+			object centred = list.closestElement;
+			game.Do("hold");
+			list.OnPointerDown(null);
+			game.Do("release", "wait 3");
+			Assert.Same(centred, list.closestElement);
 		}
 	}
 
