@@ -1030,9 +1030,9 @@ public class Pawn : MonoBehaviour
 					force = Vector3.Normalize(new Vector3(0, 0, -3) + new Vector3(3, 0, 0));
 				}
 			}
-			// Mathf.Clamp(value, min, max) is given 12 as the value, so the power is always 25
-			// whatever the impact speed.
-			var power = Mathf.Clamp(12, 25, magnitude);
+			// The push grows with the impact speed between 12 and 25; e.g. a speed of 40 gives 25
+			// and a speed of 10 gives 12.
+			var power = Mathf.Clamp(magnitude, 12, 25);
 			rb.velocity = Vector3.zero;
 			rb.AddForce(force * 2.25f * power);
 

@@ -69,6 +69,31 @@ public class RaceTests
 	}
 
 	[Fact]
+	public void AnObstacleHitPushesTheBoatBackHarderTheFasterItWasGoing()
+	{
+		using (GameSession game = new GameSession(seed: 2))
+		{
+			// The first run held straight on rams a buoy, fast and then slowly; each hit stops the boat, and the next step pushes it back and aside.
+			game.Do("wait 3", "tap GuiControl StartGame", "hold");
+			Rigidbody rb = The.player.GetComponent<Rigidbody>();
+			Vector3 last = rb.velocity;
+			float hit = 0f, fast = 0f, slow = 0f;
+			Assert.True(game.RunUntil(() =>
+			{
+				if (hit > 25f && fast == 0f)
+					fast = Mathf.Abs(rb.velocity.x);
+				else if (hit > 3f && hit < 12f && slow == 0f)
+					slow = Mathf.Abs(rb.velocity.x);
+				hit = rb.velocity == Vector3.zero ? last.magnitude : 0f;
+				last = rb.velocity;
+				return fast > 0f && slow > 0f;
+			}, 15f));
+			// The push's power is the hit's speed held between 12 and 25.
+			Assert.Equal(12f / 25f, slow / fast, 2);
+		}
+	}
+
+	[Fact]
 	public void ABoatWithoutAMidAirSoundStillSpeedsUpAndFlips()
 	{
 		using (GameSession game = Finished(5))
@@ -147,7 +172,7 @@ public class RaceTests
 	[Fact]
 	public void AfterEnoughRunsTheGameOverWaitsForOneInterstitialAndDoublePaysTwiceTheRun()
 	{
-		using (GameSession game = Finished(8, () => { Var.interstitialCount = 3; Var.bestDistance = 40; }))
+		using (GameSession game = Finished(2, () => { Var.interstitialCount = 3; Var.bestDistance = 40; }))
 		{
 			game.Do("tap GuiControl StartGame", "hold");
 			Assert.True(game.RunUntil(Over, 30f));
