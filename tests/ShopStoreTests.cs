@@ -101,6 +101,8 @@ public class ShopStoreTests : IDisposable
 			// Closed and opened again on the same boat, the dot under the list still marks it (the first place).
 			game.Do("tap GuiControl OpenShopButton", "wait 1", "key Escape", "wait 1", "tap GuiControl OpenShopButton", "wait 2");
 			Assert.True(The.guiControl.shopMenu.positionDot.anchoredPosition.x > 0f);
+			// The shop starts without the main menu's children.
+			Assert.DoesNotContain("Exception:", game.Log);
 
 			// Lifted on any frame, whether a fixed step runs in it or not (13 frames a try, 5 fixed steps in 6 frames), the list lets go.
 			InfiniScrollRect list = The.guiControl.shopMenu.scrollRect;
