@@ -157,7 +157,7 @@ public static class UiScene
 
 	static void BuildInGame(Transform root)
 	{
-		MenuScreen screen = MakeScreen<MenuScreen>("InGame", root, true, true);
+		MakeScreen<MenuScreen>("InGame", root, true, true);
 	}
 
 	// ------------------------------------------------------------------ game over
