@@ -840,10 +840,8 @@ public class GuiControl : MonoBehaviour
 			// Particles are pushed toward negative z, at three times the magnitude, plus a random
 			// upward kick of 0 to 14.
 			part.velocity.z = -Mathf.Abs(part.velocity.z);
-			CurrencyParticle currencyParticle = part;
-			currencyParticle.velocity.z = currencyParticle.velocity.z * 3f;
-			CurrencyParticle currencyParticle2 = part;
-			currencyParticle2.velocity.y = currencyParticle2.velocity.y + (float)UnityEngine.Random.Range(0, 15);
+			part.velocity.z *= 3f;
+			part.velocity.y += UnityEngine.Random.Range(0, 15);
 		}
 		yield return new WaitForSecondsRealtime(1f);
 		if (type == CurrencyType.Primary && useCounter)
@@ -1367,7 +1365,7 @@ public class GuiControl : MonoBehaviour
 		
 		GameOverDoubleText.text = GetDoubleScoreAmount().GetNumberWithSuffix(2, false, Var.suffixSize);
 		The.player.GameOver();
-		// Listeners are added to the social button each time but never removed in the shown code,
+		// Listeners are added to the social button each time but never removed,
 		// so repeated game overs on one button stack their handlers.
 		UnityEngine.Events.UnityEvent socialClick = gameOverSocialButton.onClick;
 		gameOverCrashedHolder.SetActive(false);
@@ -1567,8 +1565,7 @@ public class GuiControl : MonoBehaviour
 		gameOverBuyBoatButton.SetActive(true);
 		gameOverBuyBoatName.text = skinToBuy.shipTitle;
 		if (skinToBuy.buyForRealCurrency) {
-			string price = string.Empty;
-			price = The.purchaser.GetPrice(skinToBuy.androidPurchaseString);
+			string price = The.purchaser.GetPrice(skinToBuy.androidPurchaseString);
 
 			if (price == null || price.Trim() == string.Empty)
 			{
@@ -1681,7 +1678,7 @@ public class GuiControl : MonoBehaviour
 	public void AddAllShips ()
 	{
 		foreach (ShipSkin skin in The.gameLogic.shipSkins) {
-			if (!Var.boughtShips.Contains((skin.name))) {
+			if (!Var.boughtShips.Contains(skin.name)) {
 				Var.boughtShips.Add(skin.name);
 				Debug.Log("Bought ships CHEAT!");
 			}
@@ -1814,7 +1811,7 @@ public class GuiControl : MonoBehaviour
 			LeanTween.value(gameObject, val => 
 				{
 					secondaryCurrencyText.text = Math.GetNumberWithSuffix(val, 2, false, Var.suffixSize);
-				}, (float)(Var.secondCurrency - Var.gemsForAd), (float)Var.secondCurrency, 1.2f).setEaseOutQuad();
+				}, Var.secondCurrency - Var.gemsForAd, Var.secondCurrency, 1.2f).setEaseOutQuad();
 		});
 		if (storeMenu.open)
 			storeMenu.Refresh (false);
@@ -1834,7 +1831,7 @@ public class GuiControl : MonoBehaviour
 			LeanTween.value(gameObject, val => 
 				{
 					secondaryCurrencyText.text = Math.GetNumberWithSuffix(val, 2, false, Var.suffixSize);
-				}, (float)(Var.secondCurrency - Var.gemsForTime), (float)Var.secondCurrency, 1.2f).setEaseOutQuad();
+				}, Var.secondCurrency - Var.gemsForTime, Var.secondCurrency, 1.2f).setEaseOutQuad();
 		});
 		if (The.guiControl.storeMenu.open)
 			The.guiControl.storeMenu.Refresh (false);
@@ -1857,7 +1854,7 @@ public class GuiControl : MonoBehaviour
 				LeanTween.value(gameObject, val => 
 					{
 						secondaryCurrencyText.text = Math.GetNumberWithSuffix(val, 2, false, Var.suffixSize);
-					}, (float)(Var.secondCurrency - Var.gemsForFollow), (float)Var.secondCurrency, 1.2f).setEaseOutQuad();
+					}, Var.secondCurrency - Var.gemsForFollow, Var.secondCurrency, 1.2f).setEaseOutQuad();
 			});
 			Var.SaveData ();
 		}
@@ -1905,8 +1902,7 @@ public class GuiControl : MonoBehaviour
 					LeanTween.value (gameObject, val => {
 						perfectText.GetComponent<CanvasGroup> ().alpha = val;
 					}, perfectText.GetComponent<CanvasGroup> ().alpha, 1f, 0.3f).setEaseOutQuad ();
-					var message1 = size + "翻转加速" + text + "</size>";
-					perfectText.text = message1;
+					perfectText.text = size + "翻转加速" + text + "</size>";
 					closePerfectID = LeanTween.delayedCall (0.8f, () => {
 						LeanTween.value (gameObject, val => {
 							perfectText.GetComponent<CanvasGroup> ().alpha = val;
@@ -1921,8 +1917,7 @@ public class GuiControl : MonoBehaviour
 				{
 					perfectText.GetComponent<CanvasGroup>().alpha = val;
 				}, perfectText.GetComponent<CanvasGroup>().alpha, 1f, 0.3f).setEaseOutQuad();
-				var message2 = size + "超级翻转\n加速" + text + "</size>";
-				perfectText.text = message2;
+				perfectText.text = size + "超级翻转\n加速" + text + "</size>";
 				closePerfectID = LeanTween.delayedCall(0.8f, () => 
 				{
 					LeanTween.value(gameObject, val => 
