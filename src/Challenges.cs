@@ -9,10 +9,6 @@ public class Challenges : MonoBehaviour
 {
     public List<ShipSkin> unlockedShips;
 
-    public Challenges()
-    {
-    }
-
     private void Awake()
     {
         // Registered in Awake so that other scripts' Start can reach it. The field name is spelled
@@ -33,16 +29,16 @@ public class Challenges : MonoBehaviour
         {
             return;
         }
-        foreach (ShipSkin current in The.gameLogic.shipSkins)
+        foreach (ShipSkin skin in The.gameLogic.shipSkins)
         {
             // A boat whose challenge is a counter unlocks once that counter reaches its value; the
             // popups for the list are shown when the coins are collected (GuiControl.ResetGame).
             // Days in a row is checked at the start of a day, and social boats unlock by following.
-            if (!Var.boughtShips.Contains(current.name) && current.challengeType != ChallengeType.None && current.challengeType != ChallengeType.PlayDaysInARow && current.challengeType != ChallengeType.Facebook && current.challengeType != ChallengeType.Instagram && current.challengeType != ChallengeType.Twitter && GetProgress(current.challengeType) >= current.challengeValue)
+            if (!Var.boughtShips.Contains(skin.name) && skin.challengeType != ChallengeType.None && skin.challengeType != ChallengeType.PlayDaysInARow && skin.challengeType != ChallengeType.Facebook && skin.challengeType != ChallengeType.Instagram && skin.challengeType != ChallengeType.Twitter && GetProgress(skin.challengeType) >= skin.challengeValue)
             {
-                The.guiControl.shopMenu.UnlockSkin(current);
+                The.guiControl.shopMenu.UnlockSkin(skin);
                 The.guiControl.mainScreen.shopExclamationMark.SetActive(true);
-                this.unlockedShips.Add(current);
+                this.unlockedShips.Add(skin);
                 The.guiControl.ShowCallengeComplete();
             }
         }
@@ -58,14 +54,14 @@ public class Challenges : MonoBehaviour
         {
             return;
         }
-        foreach (ShipSkin current in The.gameLogic.shipSkins)
+        foreach (ShipSkin skin in The.gameLogic.shipSkins)
         {
-            if (!Var.boughtShips.Contains(current.name) && current.challengeType == ChallengeType.PlayDaysInARow && Var.daysInARow >= current.challengeValue)
+            if (!Var.boughtShips.Contains(skin.name) && skin.challengeType == ChallengeType.PlayDaysInARow && Var.daysInARow >= skin.challengeValue)
             {
-                The.guiControl.shopMenu.UnlockSkin(current);
+                The.guiControl.shopMenu.UnlockSkin(skin);
                 The.guiControl.mainScreen.shopExclamationMark.SetActive(true);
                 // The list is never cleared here, so earlier unlocks stay in it between calls.
-                this.unlockedShips.Add(current);
+                this.unlockedShips.Add(skin);
             }
         }
         if (this.unlockedShips.Count > 0)
@@ -81,75 +77,75 @@ public class Challenges : MonoBehaviour
     /// </summary>
     public static string GetDescription(ChallengeType type, double val)
     {
-        string str = "Free";
+        string description = "Free";
         switch (type)
         {
             case ChallengeType.Wins:
-                str = string.Concat("赢得", val, "场比赛");
+                description = "赢得" + val + "场比赛";
                 break;
             case ChallengeType.TotalFlips:
-                str = string.Concat("做", val, "个翻转");
+                description = "做" + val + "个翻转";
                 break;
             case ChallengeType.CoinsTotal:
-                str = string.Concat("获得", val, "枚硬币");
+                description = "获得" + val + "枚硬币";
                 break;
             case ChallengeType.CoinsOnTrack:
-                str = string.Concat("在赛道上收集", val, "枚硬币");
+                description = "在赛道上收集" + val + "枚硬币";
                 break;
             case ChallengeType.CoinsFromFlips:
-                str = string.Concat("从翻转中获得", val, "枚硬币");
+                description = "从翻转中获得" + val + "枚硬币";
                 break;
             case ChallengeType.DoubleFlips:
-                str = string.Concat("做", val, "次翻转");
+                description = "做" + val + "次翻转";
                 break;
             case ChallengeType.TripleFlips:
-                str = string.Concat("做", val, "次三次翻转");
+                description = "做" + val + "次三次翻转";
                 break;
             case ChallengeType.Jumps:
-                str = string.Concat("做", val, "次跳跃");
+                description = "做" + val + "次跳跃";
                 break;
             case ChallengeType.WaveJumps:
-                str = string.Concat("在波浪上跳跃", val, "次");
+                description = "在波浪上跳跃" + val + "次";
                 break;
             case ChallengeType.RampJumps:
-                str = string.Concat("在坡道上跳跃", val, "次");
+                description = "在坡道上跳跃" + val + "次";
                 break;
             case ChallengeType.OvertakeOpponents:
-                str = string.Concat("累积超过", val, "个玩家");
+                description = "累积超过" + val + "个玩家";
                 break;
             case ChallengeType.BumpOpponents:
-                str = string.Concat("累积撞击", val, "个玩家");
+                description = "累积撞击" + val + "个玩家";
                 break;
             case ChallengeType.CollectXLuckyFinds:
-                str = string.Concat("收集", val, "个幸运发现");
+                description = "收集" + val + "个幸运发现";
                 break;
             case ChallengeType.Instagram:
-                str = "Follow us on Instagram to unlock this ship!";
+                description = "Follow us on Instagram to unlock this ship!";
                 break;
             case ChallengeType.Facebook:
-                str = "Like us on Facebook to unlock this ship!";
+                description = "Like us on Facebook to unlock this ship!";
                 break;
             case ChallengeType.Twitter:
-                str = "Follow us on Twitter to unlock this ship!";
+                description = "Follow us on Twitter to unlock this ship!";
                 break;
             case ChallengeType.None:
-                str = string.Empty;
+                description = string.Empty;
                 break;
             case ChallengeType.PlayDaysInARow:
                 // The only text that also shows the current day streak.
-                str = string.Concat(new object[] { "连续玩游戏", val, "天.\n累积天数: ", Var.daysInARow });
+                description = "连续玩游戏" + val + "天.\n累积天数: " + Var.daysInARow;
                 break;
             case ChallengeType.GetCrownsXTimes:
-                str = string.Concat("获得", val, "次冠军");
+                description = "获得" + val + "次冠军";
                 break;
             case ChallengeType.ReachFinishXTimes:
-                str = string.Concat("到达终点线", val, "次");
+                description = "到达终点线" + val + "次";
                 break;
             case ChallengeType.CrashOutXTimes:
-                str = string.Concat("翻船", val, "次");
+                description = "翻船" + val + "次";
                 break;
         }
-        return str;
+        return description;
     }
 
     /// <summary>

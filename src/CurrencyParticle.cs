@@ -37,10 +37,6 @@ public class CurrencyParticle : MonoBehaviour
 
     private Vector3 position;
 
-    public CurrencyParticle()
-    {
-    }
-
     private void Kill()
     {
         // The sound, vibration and flash play only for particles that add score.
@@ -70,10 +66,10 @@ public class CurrencyParticle : MonoBehaviour
         if (this.useVelocity)
         {
             // Gravity 10 and a leftward pull of 3, with drag of 5 per second applied on top.
-            this.velocity.y = this.velocity.y - 10f * Time.deltaTime;
-            this.velocity.x = this.velocity.x - 3f * Time.deltaTime;
-            this.velocity = this.velocity - this.velocity * Time.deltaTime * 5f;
-            this.position = this.position + this.velocity * Time.deltaTime;
+            this.velocity.y -= 10f * Time.deltaTime;
+            this.velocity.x -= 3f * Time.deltaTime;
+            this.velocity -= this.velocity * Time.deltaTime * 5f;
+            this.position += this.velocity * Time.deltaTime;
         }
         // The blend moves from the simulated drift position (0) to the target (1), following
         // targetCurve.
@@ -86,9 +82,9 @@ public class CurrencyParticle : MonoBehaviour
         this.canvas.sortingOrder = 5 + (int)Mathf.Abs(base.transform.localPosition.z);
         if (this.shadowImage)
         {
-            float single = base.transform.localPosition.z * 0.003f;
+            float shadowOffset = base.transform.localPosition.z * 0.003f;
             // The shadow's offset grows with depth and is kept on the parent's z plane.
-            this.shadowImage.transform.position = new Vector3(base.transform.position.x + single * 0.3f, base.transform.position.y + single, base.transform.parent.position.z);
+            this.shadowImage.transform.position = new Vector3(base.transform.position.x + shadowOffset * 0.3f, base.transform.position.y + shadowOffset, base.transform.parent.position.z);
             this.shadowImage.color = new Color(0f, 0f, 0f, (0.5f - Mathf.Abs(base.transform.localPosition.z) * 0.001f * this.image.color.a) * 0.2f);
         }
     }

@@ -88,8 +88,7 @@ public class DuckyPopup : MenuScreen
 
     private void SetPriceString()
     {
-        string priceString = string.Empty;
-        priceString = The.purchaser.GetPrice(shipSkin.skin.androidPurchaseString);
+        string priceString = The.purchaser.GetPrice(shipSkin.skin.androidPurchaseString);
         // An empty or missing store price shows a fixed label instead of a blank button.
         if (priceString == null || priceString.Trim() == string.Empty)
         {

@@ -119,8 +119,7 @@ public class GameLogic : MonoBehaviour
         {
             if (Social.localUser.authenticated)
             {
-                string leadeS = Var.leaderboardAndroid;
-                Social.ReportScore(score, leadeS, (bool success) =>
+                Social.ReportScore(score, Var.leaderboardAndroid, (bool success) =>
                 {
                     if (success)
                     {

@@ -177,7 +177,7 @@ public class LuckyFindScreen : MenuScreen {
 
 		// Spawns at most 20 particles whatever the reward size.
 		for (int j = 0; j < System.Math.Min (toAdd, 20); j++) {
-			CurrencyParticle c = The.guiControl.CreateCurrencyParticle (origin, target, type) as CurrencyParticle;
+			CurrencyParticle c = The.guiControl.CreateCurrencyParticle (origin, target, type);
 			c.velocity = Random.insideUnitSphere.normalized * Random.Range (7, 14);
 			c.velocity.z = -Mathf.Abs (c.velocity.z);
 			c.velocity.z *= 3;

@@ -41,7 +41,7 @@ public class MissionObjectUI : MonoBehaviour {
 
 	[HideInInspector]
 	public int reward;
-	int objectCount;
+	int missionNumber;
 
 	/// <summary>
 	/// Shows the previous progress first, then reads fresh progress capped at the goal, so the bar
@@ -51,7 +51,7 @@ public class MissionObjectUI : MonoBehaviour {
 	public void Setup(int id, bool animate = true) {
 		challangeOldValue = challangeCurrentValue;
 		SetDistanceSlider((float)(challangeOldValue / challangeCompleteValue), distanceSlider);
-		objectCount = id;
+		missionNumber = id;
 		completionPercent.text = (challangeOldValue.ToString("F0") + "/" + challangeCompleteValue.ToString("F0"));
 		rewardText.text = reward.ToString();
 		challangeCurrentValue = System.Math.Min(challangeCompleteValue, Challenges.GetProgress(challenge));
@@ -97,13 +97,12 @@ public class MissionObjectUI : MonoBehaviour {
 			yield return new WaitForSecondsRealtime(2f);
 			SetCompletionState();
 
-			var set = "mission_completed";
 			var values = new Dictionary<string, object> {
 				{ "Set number", Var.missionsSeen },
-				{ "Mission number", objectCount.ToString() },
+				{ "Mission number", missionNumber.ToString() },
 				{ "Mission objective", challenge.ToString() },
 			};
-			Analytics.CustomEvent(set, values);
+			Analytics.CustomEvent("mission_completed", values);
 		}
 
 		// The all-complete effect only plays outside the main menu.

@@ -224,11 +224,11 @@ public class MissionScreen : MenuScreen {
 		Audio.PlayClip(The.sound.coinExplosion, 1f);
 		// At most 15 particles however large the reward.
 		for (int i = 0; i < Mathf.Min(15, pointsToAdd); i++) {
-			var current = The.guiControl.CreateCurrencyParticle(pos, The.guiControl.SecondaryCurrencyImage.transform, CurrencyType.Secondary);
-			current.velocity = UnityEngine.Random.insideUnitSphere.normalized * UnityEngine.Random.Range(4, 9);
-			current.velocity.z = -Mathf.Abs(current.velocity.z);
-			current.velocity.z *= 3;
-			current.velocity.y += UnityEngine.Random.Range(0, 15);
+			var particle = The.guiControl.CreateCurrencyParticle(pos, The.guiControl.SecondaryCurrencyImage.transform, CurrencyType.Secondary);
+			particle.velocity = UnityEngine.Random.insideUnitSphere.normalized * UnityEngine.Random.Range(4, 9);
+			particle.velocity.z = -Mathf.Abs(particle.velocity.z);
+			particle.velocity.z *= 3;
+			particle.velocity.y += UnityEngine.Random.Range(0, 15);
 		}
 
 		yield return new WaitForSecondsRealtime(1);

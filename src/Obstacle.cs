@@ -19,9 +19,9 @@ public class Obstacle : MonoBehaviour
 
         // Clears any children first so that an edit-mode re-run or duplicate never stacks a second
         // obstacle model under this one.
-        foreach (Transform ii in transform)
+        foreach (Transform child in transform)
         {
-            DestroyImmediate(ii.gameObject);
+            DestroyImmediate(child.gameObject);
         }
 
 
@@ -29,14 +29,14 @@ public class Obstacle : MonoBehaviour
         {
             // Spawns the prefab as a child at the local origin, so the obstacle's own transform
             // alone decides placement.
-            createdObject = (GameObject)Instantiate(obstacleObject, transform);
+            createdObject = Instantiate(obstacleObject, transform);
             createdObject.transform.localPosition = Vector3.zero;
-            Animator custScript = createdObject.GetComponent<Animator>();
-            if (custScript)
+            Animator animator = createdObject.GetComponent<Animator>();
+            if (animator)
             {
                 // Starts the bob animation at a random normalized time so neighbouring obstacles
                 // do not move in lockstep.
-                custScript.Play("Bob", 0, UnityEngine.Random.value);
+                animator.Play("Bob", 0, UnityEngine.Random.value);
             }
 
             // The level lookup can throw, for example in edit mode before the track exists, so any

@@ -120,8 +120,7 @@ public class OfferPopup : MenuScreen {
 				rewardTypeIcon.sprite = The.resources.sprites.gemIcon;
 				rewardCostIcon.SetActive(false);
 
-				string priceString = string.Empty;
-				priceString = The.purchaser.GetPrice(offerString);
+				string priceString = The.purchaser.GetPrice(offerString);
 				// The store price can be null or blank before prices load, so a generic label
 				// stands in.
 				if (priceString == null || priceString.Trim() == string.Empty) {

@@ -107,7 +107,7 @@ public class OfflineBonus : MonoBehaviour
             var timeNow = DateTime.Now;
             // Dividing by 10,000,000 turns ticks into seconds. For example, 36,000,000,000 ticks
             // gives 3600 s, which is one hour.
-            secondsSinceLastSession = (timeNow.ToFileTime() - timeBeforeQuit)/10000000;
+            secondsSinceLastSession = (timeNow.ToFileTime() - timeBeforeQuit)/TimeSpan.TicksPerSecond;
         }
 
         // Offline time is capped at 24 hours, so a week away pays the same as one day.

@@ -79,16 +79,16 @@ public class StoreScreen : MenuScreen
 		// Page icons fade by scroll position: icon 0 is fully opaque at x = 0 and icon 1 at x = 1,
 		// each dropping to 0.3 alpha at the far end. At x = 0.25, icon 0 gets alpha 0.825 and icon
 		// 1 gets 0.475.
-		for (int i = pageIcons.Count, x=0; x < i; x++) {
+		for (int i = 0, count = pageIcons.Count; i < count; i++) {
 			float pos = 0;
-			if (x == 0) {
+			if (i == 0) {
 				pos = 1f - dailyScrollRect.normalizedPosition.x;
 			} else {
 				pos = dailyScrollRect.normalizedPosition.x;
 			}
 			Color col = Color.white;
 			col.a = Mathf.Lerp(0.3f, 1f, pos);
-			pageIcons[x].color = col;
+			pageIcons[i].color = col;
 		}
 
 		// Once released, the daily strip is pushed toward the nearer page, left below 0.5 and
@@ -207,9 +207,9 @@ public class StoreScreen : MenuScreen
 	{
 		// The stored value is a Windows file time string. "-1" means it was never set, and a value
 		// that is not a number throws here.
-		long keyData = Int64.Parse(PlayerPrefs.GetString("lastGemsTime", "-1"));
+		long lastGemsTime = Int64.Parse(PlayerPrefs.GetString("lastGemsTime", "-1"));
 
-		if (keyData == -1) {
+		if (lastGemsTime == -1) {
 			// On first use the clock is started 3h57m in the past. The method returns -1 that time
 			// instead of hours.
 			PlayerPrefs.SetString("lastGemsTime", DateTime.Now.Subtract(new System.TimeSpan(3, 57, 00)).ToFileTime().ToString());
@@ -219,10 +219,10 @@ public class StoreScreen : MenuScreen
 
 		// The division is done on whole numbers, so fractions of a second are dropped before the
 		// value becomes a float.
-		float hours = (DateTime.Now.ToFileTime() - keyData) / 10000000; //Divide by 10,000,000 to get seconds. Windows FileTime is measured at 100ns or 10^-7, so there are 10^7 ticks per second
+		float seconds = (DateTime.Now.ToFileTime() - lastGemsTime) / TimeSpan.TicksPerSecond; //Divide by 10,000,000 to get seconds. Windows FileTime is measured at 100ns or 10^-7, so there are 10^7 ticks per second
 		// The result is capped at 24 hours. For example, 7200 s becomes 2.0, and three days
 		// becomes 24.
-		float clampedHours = Mathf.Min(24f, hours / 3600f);
+		float clampedHours = Mathf.Min(24f, seconds / 3600f);
 
 		return clampedHours;
 	}
