@@ -44,17 +44,13 @@ public class BotBoat : Pawn
 
     public bool isBoss;
 
-    public BotBoat()
-    {
-    }
-
     public override void Start()
     {
         base.Start();
         // Pops the skin in from zero scale with an overshoot over half a second.
-        LeanTween.value(base.gameObject, new Action<float>((float val) => {
+        LeanTween.value(base.gameObject, (float val) => {
             currentSkin.transform.localScale = Vector3.one * val;
-        }), 0f, 1f, 0.5f).setEaseOutBack();
+        }, 0f, 1f, 0.5f).setEaseOutBack();
         this.GenerateSkin();
         // This writes a static on Pawn, so each bot's Start rerolls the normal speed for every
         // pawn.
@@ -112,7 +108,7 @@ public class BotBoat : Pawn
         {
             if (UnityEngine.Random.value > 0.5f)
             {
-                LeanTween.value(base.gameObject, new Action<float>((float val) => this.direction = val), this.direction, 0f, 0.5f);
+                LeanTween.value(base.gameObject, (float val) => this.direction = val, this.direction, 0f, 0.5f);
             }
             else
             {
@@ -121,15 +117,15 @@ public class BotBoat : Pawn
                 // toward the centre line.
                 if (Mathf.Abs(this.direction) < 0.5f)
                 {
-                    LeanTween.value(base.gameObject, new Action<float>((float val) => this.direction = val), this.direction, UnityEngine.Random.Range(-15f, 15f), 0.5f);
+                    LeanTween.value(base.gameObject, (float val) => this.direction = val, this.direction, UnityEngine.Random.Range(-15f, 15f), 0.5f);
                 }
                 if (base.transform.position.x > 0f)
                 {
-                    LeanTween.value(base.gameObject, new Action<float>((float val) => this.direction = val), this.direction, UnityEngine.Random.Range(-20f, 0f), 0.5f);
+                    LeanTween.value(base.gameObject, (float val) => this.direction = val, this.direction, UnityEngine.Random.Range(-20f, 0f), 0.5f);
                 }
                 else
                 {
-                    LeanTween.value(base.gameObject, new Action<float>((float val) => this.direction = val), this.direction, UnityEngine.Random.Range(0f, 20f), 0.5f);
+                    LeanTween.value(base.gameObject, (float val) => this.direction = val, this.direction, UnityEngine.Random.Range(0f, 20f), 0.5f);
                 }
             }
         }
@@ -161,13 +157,13 @@ public class BotBoat : Pawn
             this.SetSkin(The.generateTrack.currentlevel.bossRacer);
             return;
         }
-        int num = UnityEngine.Random.Range(0, The.generateTrack.currentlevel.regularRacers.Length);
-        if (BotBoat.usedSkins.Contains(num))
+        int skinIndex = UnityEngine.Random.Range(0, The.generateTrack.currentlevel.regularRacers.Length);
+        if (BotBoat.usedSkins.Contains(skinIndex))
         {
             this.GenerateSkin();
             return;
         }
-        ShipSkin shipSkin = The.generateTrack.currentlevel.regularRacers[num];
+        ShipSkin shipSkin = The.generateTrack.currentlevel.regularRacers[skinIndex];
         // While -1 is in the queue, sailing boats are excluded as well.
         if (shipSkin.name == Var.selectedShipName || (BotBoat.usedSkins.Contains(-1) && shipSkin.name.Contains("SailingBoat")))
         {
@@ -175,7 +171,7 @@ public class BotBoat : Pawn
             return;
         }
         this.SetSkin(shipSkin);
-        BotBoat.usedSkins.Enqueue(num);
+        BotBoat.usedSkins.Enqueue(skinIndex);
         BotBoat.usedSkins.Dequeue();
     }
 
@@ -185,9 +181,8 @@ public class BotBoat : Pawn
         this.rb.isKinematic = base.transform.position.z + 2f > The.generateTrack.endPoint.z;
         if (this.currentSkin)
         {
-            Vector3 position = base.transform.position;
             // Full detail only within 60 units ahead of the camera.
-            if (position.z <= The.gameCamera.transform.position.z + 60f)
+            if (base.transform.position.z <= The.gameCamera.transform.position.z + 60f)
             {
                 this.currentSkin.SwitchDetailMode(DetailMode.High);
             }
@@ -204,14 +199,13 @@ public class BotBoat : Pawn
         }
         // Damps sideways speed by 5 per second only while airborne. On water Xdamp is 0, so this
         // has no effect.
-        this.rb.velocity = this.rb.velocity - new Vector3(this.rb.velocity.x, 0f, 0f) * this.Xdamp * Time.fixedDeltaTime;
+        this.rb.velocity -= new Vector3(this.rb.velocity.x, 0f, 0f) * this.Xdamp * Time.fixedDeltaTime;
         if (!this.crashed)
         {
             if (!this.inAir)
             {
-                Vector3 position1 = base.transform.position;
                 // Steers back once the boat passes a quarter of the track width from the centre.
-                if (this.canChangeDir && Mathf.Abs(position1.x) > Var.trackWidth / 4f)
+                if (this.canChangeDir && Mathf.Abs(base.transform.position.x) > Var.trackWidth / 4f)
                 {
                     this.ChangeDir();
                 }
@@ -244,16 +238,14 @@ public class BotBoat : Pawn
                     this.rb.AddTorque(new Vector3(-Time.fixedDeltaTime * 250f, 0f, 0f));
                     if (!this.completingFlip)
                     {
-                        Vector3 vector3 = base.transform.forward;
-                        if (vector3.z < -0.75f)
+                        if (base.transform.forward.z < -0.75f)
                         {
                             this.completingFlip = true;
                         }
                     }
                     else
                     {
-                        Vector3 vector31 = base.transform.forward;
-                        if (vector31.z > 0.8f)
+                        if (base.transform.forward.z > 0.8f)
                         {
                             this.completingFlip = false;
                             this.rb.angularVelocity = Vector3.zero;
@@ -264,9 +256,8 @@ public class BotBoat : Pawn
             }
             else if (BotBoat.started)
             {
-                Vector3 vector32 = this.rb.velocity;
                 // Slow bots get a large boost so they catch up. Faster ones get none.
-                if (vector32.magnitude < 8.5f)
+                if (this.rb.velocity.magnitude < 8.5f)
                 {
                     this.perfectBoost = 600f;
                 }
@@ -279,16 +270,14 @@ public class BotBoat : Pawn
             this.yaw = Mathf.Lerp(this.yaw, Mathf.Clamp(this.rb.velocity.x, -45f, 45f), 15f * Time.fixedDeltaTime);
             this.currentSkin.transform.localRotation = Quaternion.Euler(0f, this.yaw, 0f);
         }
-        Vector3 vector33 = base.transform.position;
         // More than 10 units behind the camera, the bot switches to cheap mode: no crashes,
         // landing rays or flips.
-        if (vector33.z < The.gameCamera.transform.position.z - 10f)
+        if (base.transform.position.z < The.gameCamera.transform.position.z - 10f)
         {
             this.EnableCheapMode();
             return;
         }
-        Vector3 vector34 = base.transform.position;
-        if (vector34.z > The.gameCamera.transform.position.z - 10f)
+        if (base.transform.position.z > The.gameCamera.transform.position.z - 10f)
         {
             this.DisableCheapMode();
         }
@@ -318,7 +307,7 @@ public class BotBoat : Pawn
     {
         base.Jump();
         // Straightens the steering at takeoff.
-        LeanTween.value(base.gameObject, new Action<float>((float val) => this.direction = val), this.direction, 0f, 0.5f);
+        LeanTween.value(base.gameObject, (float val) => this.direction = val, this.direction, 0f, 0.5f);
         this.jumpPitch = UnityEngine.Random.Range(-15f, 15f);
         // Flips need speed above 20 and a non-ramp jump, and the boat must not be in cheap mode.
         if (UnityEngine.Random.value < this.flipChance && this.rb.velocity.magnitude > 20f && this.canFlip && !this.rampJump && !this.cheapMode)
@@ -340,16 +329,15 @@ public class BotBoat : Pawn
     {
         if (!this.cheapMode)
         {
-            float single = Vector3.Distance(this.positionText.transform.position, The.gameCamera.transform.position);
+            float cameraDistance = Vector3.Distance(this.positionText.transform.position, The.gameCamera.transform.position);
             // Text scale grows with squared distance. At 100 units, 10000/7500 + 0.35 = 1.68. The
             // result is clamped to 0.5..2.
-            float single1 = Mathf.Clamp(single * single / 7500f + 0.35f, 0.5f, 2f);
-            this.positionText.transform.localScale = Vector3.one * single1;
-            this.positionText.text = string.Concat(base.racePosition.ToString(), Rennotra.Math.Math.GetLastIntegerSuffix(base.racePosition));
+            this.positionText.transform.localScale = Vector3.one * Mathf.Clamp(cameraDistance * cameraDistance / 7500f + 0.35f, 0.5f, 2f);
+            this.positionText.text = base.racePosition.ToString() + Rennotra.Math.Math.GetLastIntegerSuffix(base.racePosition);
             // The label is opaque up to 60 units away and fades out fully by 80 units.
-            this.positionText.color = new Color(this.positionText.color.r, this.positionText.color.g, this.positionText.color.b, Mathf.Clamp01(4f - single / 20f));
+            this.positionText.color = new Color(this.positionText.color.r, this.positionText.color.g, this.positionText.color.b, Mathf.Clamp01(4f - cameraDistance / 20f));
             this.positionTextOutline.text = this.positionText.text;
-            this.positionTextOutline.color = new Color(this.positionTextOutline.color.r, this.positionTextOutline.color.g, this.positionTextOutline.color.b, Mathf.Clamp01(4f - single / 20f));
+            this.positionTextOutline.color = new Color(this.positionTextOutline.color.r, this.positionTextOutline.color.g, this.positionTextOutline.color.b, Mathf.Clamp01(4f - cameraDistance / 20f));
             if (this.positionTextOutline2 != null)
             {
                 this.positionTextOutline2.text = this.positionText.text;
@@ -357,18 +345,16 @@ public class BotBoat : Pawn
         }
         if (The.gameLogic.gameState == GameState.Gameplay)
         {
-            Vector3 position = base.transform.position;
             // Past the finish, the bot stops accelerating and straightens.
-            if (position.z > The.generateTrack.finishPosition && this.accelerating)
+            if (base.transform.position.z > The.generateTrack.finishPosition && this.accelerating)
             {
                 this.accelerating = false;
                 this.normalSpeed = 0f;
-                LeanTween.value(base.gameObject, new Action<float>((float val) => this.direction = val), this.direction, 0f, 0.5f);
+                LeanTween.value(base.gameObject, (float val) => this.direction = val, this.direction, 0f, 0.5f);
             }
-            Vector3 vector3 = The.player.transform.position;
             // Bots more than 250 units behind the player are removed from the pawn list and
             // destroyed.
-            if (vector3.z - 250f > base.transform.position.z)
+            if (The.player.transform.position.z - 250f > base.transform.position.z)
             {
                 The.gameLogic.pawns.Remove(this);
                 UnityEngine.Object.Destroy(base.gameObject);

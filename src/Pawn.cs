@@ -676,10 +676,10 @@ public class Pawn : MonoBehaviour
 
 			if (Physics.Raycast(pos, transform.up, out RaycastHit hit, capsuleCollider.radius + 0.1f, The.gameLogic.solidLayers))
 			{
-				var t2 = GetTrackPiece(hit.collider.gameObject);
+				var trackPiece = GetTrackPiece(hit.collider.gameObject);
 				// A solid hit above a water piece means sinking; any other ceiling hit is a
 				// generic crash. Only the first hit counts.
-				if (t2 && t2.isWater && hit.collider.gameObject != this.gameObject)
+				if (trackPiece && trackPiece.isWater && hit.collider.gameObject != this.gameObject)
 				{
 					Crash(CrashType.Sinking);
 				}

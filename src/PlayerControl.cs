@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class PlayerControl : Pawn
 {
-	public new static float playerStartingSpeed = 3f;
+	public static float playerStartingSpeed = 3f;
 
 	public static float boostMultiplier = 5f;
 
@@ -65,8 +65,7 @@ public class PlayerControl : Pawn
 		base.Start();
 		maxJumpSpeed = 60f;
 		rb.angularDrag *= 0.6f + Var.GetSpeedMultiplier(Var.speedLevel) * 0.4f;
-		ShipSkin[] skins = The.gameLogic.shipSkins;
-		foreach (ShipSkin shipSkin in skins)
+		foreach (ShipSkin shipSkin in The.gameLogic.shipSkins)
 		{
 			if (Var.tempSelectedShip == shipSkin.name || (shipSkin.name == Var.selectedShipName && string.IsNullOrEmpty(Var.tempSelectedShip)))
 			{
@@ -94,11 +93,10 @@ public class PlayerControl : Pawn
 		case GameState.Gameplay:
 			if (ActionInput())
 			{
-				Vector3 velocity = rb.velocity;
 				// The boat counts as stuck when forward speed is below 0.5 or the body is asleep
 				// while input is held. After 2.5 s of this, it respawns 15 units behind its
 				// current position.
-				if (Mathf.Abs(velocity.z) < 0.5f || rb.IsSleeping())
+				if (Mathf.Abs(rb.velocity.z) < 0.5f || rb.IsSleeping())
 				{
 					stuckTimer += Time.fixedDeltaTime;
 					if (stuckTimer > 2.5f)
@@ -139,8 +137,7 @@ public class PlayerControl : Pawn
 							// -75. If normalSpeed equals fastSpeed, the division yields NaN or
 							// infinity.
 							float spinTorque = -Mathf.Lerp(0f, 75f, (speed - normalSpeed) / (fastSpeed - normalSpeed));
-							var powers = currentSkin.powers;
-							foreach (BoatPower boatPower in powers)
+							foreach (BoatPower boatPower in currentSkin.powers)
 							{
 								if (boatPower.type == BoatPower.Type.SpinSpeed)
 								{
@@ -209,7 +206,7 @@ public class PlayerControl : Pawn
 					totalFlipCount++;
 					// The per-flip reward is truncated to an int after the earnings multiplier: 10
 					// coins at 1.5x gives 15, at 1.25x gives 12.
-					int flipCoins = (int)((float)Var.coinsPerFlip * Var.GetEarningsMultiplier(Var.earningLevel));
+					int flipCoins = (int)(Var.coinsPerFlip * Var.GetEarningsMultiplier(Var.earningLevel));
 					Var.score += flipCoins;
 					Var.coinsFromFlips += flipCoins;
 					Var.coinsFromFlipsTotal += flipCoins;
@@ -251,8 +248,7 @@ public class PlayerControl : Pawn
 			{
 				foreach (BoatPower power in currentSkin.powers)
 				{
-					BoatPower.Type type = power.type;
-					if (type != BoatPower.Type.CoinMagnet)
+					if (power.type != BoatPower.Type.CoinMagnet)
 					{
 						continue;
 					}
@@ -261,7 +257,7 @@ public class PlayerControl : Pawn
 						// Coins already being pulled in are skipped, so DistanceCollect is called
 						// only once per coin. Null entries are tolerated because destroyed coins
 						// can remain in the list.
-						if (!(generatedCoin == null) && !generatedCoin.distanceCollecting && Vector3.Distance(base.transform.position, generatedCoin.transform.position) < power.value)
+						if (generatedCoin != null && !generatedCoin.distanceCollecting && Vector3.Distance(base.transform.position, generatedCoin.transform.position) < power.value)
 						{
 							generatedCoin.DistanceCollect();
 						}
@@ -294,7 +290,7 @@ public class PlayerControl : Pawn
 			bool slowDown = true;
 			// Near the finish line of a race result, the boat keeps its speed until it is 20 units
 			// past the line, so it visibly crosses before slowing.
-			if ((The.gameLogic.gameOverType == GameOverType.LoseRace || The.gameLogic.gameOverType == GameOverType.WinRace) && (bool)The.finishline && base.transform.position.z < The.finishline.transform.position.z + 20f)
+			if ((The.gameLogic.gameOverType == GameOverType.LoseRace || The.gameLogic.gameOverType == GameOverType.WinRace) && The.finishline && base.transform.position.z < The.finishline.transform.position.z + 20f)
 			{
 				slowDown = false;
 			}
@@ -325,7 +321,7 @@ public class PlayerControl : Pawn
 	{
 		yield return null;
 		touching = false;
-		oldTouchPos = new Vector2((float)Screen.width * 0.5f, 0f);
+		oldTouchPos = new Vector2(Screen.width * 0.5f, 0f);
 		touchPos = oldTouchPos;
 		touchDelta = Vector2.zero;
 		direction = 0f;
@@ -349,7 +345,7 @@ public class PlayerControl : Pawn
 	{
 		// The 0.2 s delay lets the fade-to-black cover the teleport before state is reset.
 		yield return new WaitForSeconds(0.2f);
-		if ((bool)sinkingParticles)
+		if (sinkingParticles)
 		{
 			sinkingParticles.Stop();
 		}
@@ -370,11 +366,11 @@ public class PlayerControl : Pawn
 		rb.constraints = RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
 		base.transform.rotation = Quaternion.identity;
 		base.transform.position = new Vector3(0f, 5f, posZ);
-		shadow.gameObject.SetActive(value: true);
+		shadow.gameObject.SetActive(true);
 		capsuleCollider.enabled = true;
-		if ((bool)currentSkin.colliderHolder)
+		if (currentSkin.colliderHolder)
 		{
-			currentSkin.colliderHolder.SetActive(value: false);
+			currentSkin.colliderHolder.SetActive(false);
 			rb.ResetCenterOfMass();
 			rb.ResetInertiaTensor();
 		}
@@ -385,7 +381,7 @@ public class PlayerControl : Pawn
 			{
 				// This re-enables water collisions, which may have been ignored during a sinking
 				// crash, for every collider on the boat.
-				Physics.IgnoreCollision(waterPiece.meshCollider, collider, ignore: false);
+				Physics.IgnoreCollision(waterPiece.meshCollider, collider, false);
 			}
 		}
 		The.gameCamera.ResetCamPosition();
@@ -411,19 +407,19 @@ public class PlayerControl : Pawn
 		float velocity = rb.velocity.z;
 		canBob = false;
 		RollDirection rollDirection = RollDirection.None;
-		if ((bool)bigSplashPrefab)
+		if (bigSplashPrefab)
 		{
-			GameEffect gameEffect = Object.Instantiate(bigSplashPrefab, new Vector3(base.transform.position.x, groundHeight, base.transform.position.z), Quaternion.Euler(0f, direction, 0f));
-			gameEffect.transform.SetParent(base.transform);
-			gameEffect.SetParticleColor(The.generateTrack.particleGradient);
+			GameEffect splashEffect = Object.Instantiate(bigSplashPrefab, new Vector3(base.transform.position.x, groundHeight, base.transform.position.z), Quaternion.Euler(0f, direction, 0f));
+			splashEffect.transform.SetParent(base.transform);
+			splashEffect.SetParticleColor(The.generateTrack.particleGradient);
 		}
 		// The roll is split 35% left, 30% right and 35% none.
-		float roll = Random.value;
-		if (roll > 0.65f)
+		float rollChoice = Random.value;
+		if (rollChoice > 0.65f)
 		{
 			rollDirection = RollDirection.Left;
 		}
-		else if (roll > 0.35f)
+		else if (rollChoice > 0.35f)
 		{
 			rollDirection = RollDirection.Right;
 		}
@@ -449,11 +445,11 @@ public class PlayerControl : Pawn
 		rb.MovePosition(rb.position + new Vector3(0f, 0.2f, 0f));
 		// The pop-up keeps half the original forward speed and launches upward at 14.
 		rb.velocity = new Vector3(rb.velocity.x, 14f, velocity * 0.5f);
-		if ((bool)unsinkParticlesPrefab)
+		if (unsinkParticlesPrefab)
 		{
-			GameEffect gameEffect2 = Object.Instantiate(unsinkParticlesPrefab, base.transform.position, Quaternion.Euler(0f, direction, 0f));
-			gameEffect2.transform.SetParent(base.transform);
-			gameEffect2.SetParticleColor(The.generateTrack.particleGradient);
+			GameEffect unsinkEffect = Object.Instantiate(unsinkParticlesPrefab, base.transform.position, Quaternion.Euler(0f, direction, 0f));
+			unsinkEffect.transform.SetParent(base.transform);
+			unsinkEffect.SetParticleColor(The.generateTrack.particleGradient);
 		}
 		delta = 0f;
 		float targetAngle = 0f;
@@ -471,7 +467,7 @@ public class PlayerControl : Pawn
 		t = 0f;
 		while (isSinking)
 		{
-			base.transform.rotation = Quaternion.Euler(Mathf.Clamp((0f - rb.velocity.y) * 4f, -40f, 40f), base.transform.localEulerAngles.y, 0f);
+			base.transform.rotation = Quaternion.Euler(Mathf.Clamp(-rb.velocity.y * 4f, -40f, 40f), base.transform.localEulerAngles.y, 0f);
 			Vector3 riseVelocity = rb.velocity;
 			riseVelocity.y -= riseVelocity.y * 0.5f * Time.deltaTime;
 			rb.velocity = riseVelocity;
@@ -535,7 +531,7 @@ public class PlayerControl : Pawn
 		// crashes wait 2.5 s, others 2 s.
 		if (!crashed && !Var.tutorialCompleted && !reviving)
 		{
-			LeanTween.delayedCall(resetDelay, (System.Action)delegate
+			LeanTween.delayedCall(resetDelay, () =>
 			{
 				ResetPlayer(The.tutorial.GetResetPoint());
 			});
@@ -598,7 +594,7 @@ public class PlayerControl : Pawn
 		base.StartMoving();
 		boostMultiplier = Var.GetBoostVal(Var.boostLevel);
 		normalSpeed = playerStartingSpeed;
-		if ((bool)midAirSource.source)
+		if (midAirSource.source)
 		{
 			midAirSource.source.enabled = false;
 			midAirSource.source.clip = The.sound.midAir;
@@ -662,8 +658,7 @@ public class PlayerControl : Pawn
 	public void AddCoins(double amount)
 	{
 		double coins = amount * Var.GetEarningsMultiplier(Var.earningLevel);
-		var powers = currentSkin.powers;
-		foreach (BoatPower boatPower in powers)
+		foreach (BoatPower boatPower in currentSkin.powers)
 		{
 			if (boatPower.type == BoatPower.Type.Coins)
 			{
@@ -770,7 +765,7 @@ public class PlayerControl : Pawn
 					LeanTween.cancel(boostID);
 					// The boost table is indexed by flip count, clamped to its last entry, then
 					// scaled by boostMultiplier and 10.
-					perfectBoost = (float)The.gameLogic.perfectBoostValues[Mathf.Clamp(flipCount, 0, The.gameLogic.perfectBoostValues.Length - 1)] * boostMultiplier * boostFactor * 10f;
+					perfectBoost = The.gameLogic.perfectBoostValues[Mathf.Clamp(flipCount, 0, The.gameLogic.perfectBoostValues.Length - 1)] * boostMultiplier * boostFactor * 10f;
 					if (specificPower != null)
 					{
 						PlayBoostParticles(isSpecial: true);
@@ -782,7 +777,7 @@ public class PlayerControl : Pawn
 					}
 					// The boost expires after Var.boostTime. Its id is stored so a new landing or
 					// jump cancels the old timer first.
-					boostID = LeanTween.delayedCall(Var.boostTime, (System.Action)delegate
+					boostID = LeanTween.delayedCall(Var.boostTime, () =>
 					{
 						perfectBoost = 0f;
 					}).id;
@@ -819,13 +814,13 @@ public class PlayerControl : Pawn
 						gameSound = Audio.PlayClip(boostSounds[2]);
 						break;
 					}
-					if ((bool)perfectSplashPrefab)
+					if (perfectSplashPrefab)
 					{
 						GameEffect gameEffect = Object.Instantiate(perfectSplashPrefab, base.transform.position, Quaternion.Euler(0f, direction, 0f));
 						gameEffect.transform.SetParent(base.transform);
 						gameEffect.SetParticleColor(The.generateTrack.particleGradient);
 					}
-					if ((float)flipCount >= 10f)
+					if (flipCount >= 10)
 					{
 						The.guiControl.ShowFollowPopup(GuiControl.FollowMessage.LandingPerfect, flipCount);
 					}
