@@ -225,7 +225,7 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 
 			// remove if null
 			
-			if (!(bool)tmpEl.gameObject)
+			if (!tmpEl.gameObject)
 			{
 				RemoveElement (tmpEl);
 				continue;
@@ -277,7 +277,7 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 		}
 
 		if (moveToClosestElement && scrollingAnimation == false && grabbed == false
-			&& closestElement != null && (bool)closestElement.rectTransform)
+			&& closestElement != null && closestElement.rectTransform)
 		{
 			var pos = closestElement.rectTransform.anchoredPosition.x;
 			if (scrollType == ScrollType.Vertical)
@@ -329,12 +329,12 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 			switch (coloring.coloringType)
 			{
 				case ColoringFeatures.ColorType.Image:
-					if ((bool)element.image)
+					if (element.image)
 						element.image.color = Color.Lerp (coloring.farColor, coloring.centerColor, coloring.curve.Evaluate (percent));
 					break;
 
 				case ColoringFeatures.ColorType.CanvasGroup:
-					if ((bool)element.canvasGroup)
+					if (element.canvasGroup)
 						element.canvasGroup.alpha = Mathf.Lerp (coloring.farColor.a, coloring.centerColor.a, coloring.curve.Evaluate (percent));
 					break;
 			}
@@ -369,7 +369,7 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 
 	public virtual void LoopResponse ()
 	{
-		if ((bool)sounds.scroll)
+		if (sounds.scroll)
 			PlaySound (sounds.scroll);
 		
 
@@ -382,7 +382,7 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 	{
 		// A shared audioSource has its clip replaced, which cuts off any sound still playing on
 		// it.
-		if ((bool)sounds.audioSource)
+		if (sounds.audioSource)
 		{
 			sounds.audioSource.clip = clip;
 			sounds.audioSource.Play ();
@@ -428,7 +428,7 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 	{
 		foreach (ListElement el in listElements)
 		{
-			if ((bool)el.gameObject)
+			if (el.gameObject)
 				Destroy (el.gameObject);
 		}
 		listElements.Clear ();
@@ -481,7 +481,7 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 		
 		foreach (ListElement e in listElements)
 		{
-			if (!(bool)e.gameObject || !(bool)e.rectTransform)
+			if (!e.gameObject || !e.rectTransform)
 				continue;
 			
 			float elPos = 0;

@@ -490,7 +490,7 @@ public class ShopMenu : MenuScreen
         middleText.gameObject.SetActive(false);
         tryButton.SetActive(false);
         playButton.SetActive(false);
-        bool memya = false;
+        bool canAfford = false;
 
         if (Var.boughtShips.Contains(currentSkin.name))
         {
@@ -554,7 +554,7 @@ public class ShopMenu : MenuScreen
                     // exclamation mark below.
                     if (Var.secondCurrency >= currentSkin.price)
                     {
-                        memya = true;
+                        canAfford = true;
                         spState.pressedSprite = The.resources.sprites.buttonGreenPressed;
                         button.spriteState = spState;
                         button.GetComponent<Image>().sprite = The.resources.sprites.buttonGreen;
@@ -573,7 +573,7 @@ public class ShopMenu : MenuScreen
             }
         }
 
-        if (memya)
+        if (canAfford)
         {
             exclamationMark.gameObject.SetActive(true);
         }
@@ -624,9 +624,7 @@ public class ShopMenu : MenuScreen
         }
         // Non-social types fall through to the price formatted with a suffix. This also writes
         // priceText directly as a side effect.
-        float value = currentSkin.price;
-        float unitsize = Var.suffixSize;
-        string text = global::Rennotra.Math.Math.GetNumberWithSuffix(value, 1, false, unitsize);
+        string text = Math.GetNumberWithSuffix(currentSkin.price, 1, false, Var.suffixSize);
         priceText.text = text;
         return text;
     }

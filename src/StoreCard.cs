@@ -315,16 +315,16 @@ public class StoreCard : MonoBehaviour
                 if (Var.secondCurrency >= data.skin.price)
                 {
                     buyWithGemsButton.GetComponent<Image>().sprite = The.resources.sprites.buttonGreen;
-                    var s1 = buyWithGemsButton.spriteState;
-                    s1.pressedSprite = The.resources.sprites.buttonGreenPressed;
-                    buyWithGemsButton.spriteState = s1;
+                    var spriteState = buyWithGemsButton.spriteState;
+                    spriteState.pressedSprite = The.resources.sprites.buttonGreenPressed;
+                    buyWithGemsButton.spriteState = spriteState;
                 }
                 else
                 {
                     buyWithGemsButton.GetComponent<Image>().sprite = The.resources.sprites.buttonBlue;
-                    var s2 = buyWithGemsButton.spriteState;
-                    s2.pressedSprite = The.resources.sprites.buttonBluePressed;
-                    buyWithGemsButton.spriteState = s2;
+                    var spriteState = buyWithGemsButton.spriteState;
+                    spriteState.pressedSprite = The.resources.sprites.buttonBluePressed;
+                    buyWithGemsButton.spriteState = spriteState;
                 }
 
                 gemsPriceText.text = GetPriceText();
@@ -350,13 +350,13 @@ public class StoreCard : MonoBehaviour
         boatHolder.parent.gameObject.SetActive(data.skin != null);
 
         // Try Now is hidden only when the offered boat is the one the player is already using.
-        tryNowButton.gameObject.SetActive(value: !data.skin || data.skin && data.skin.name != The.player.currentSkin.name);
+        tryNowButton.gameObject.SetActive(!data.skin || data.skin && data.skin.name != The.player.currentSkin.name);
         powerDescription.gameObject.SetActive(false);
         if (data.skin != null)
         {
             boatGraphics.gameObject.SetActive(true);
 
-            spawnedBoat = Instantiate(data.skin, parent: boatHolder).transform;
+            spawnedBoat = Instantiate(data.skin, boatHolder).transform;
             spawnedBoat.localPosition = data.skin.uiOffset;
             spawnedBoat.localScale = Vector3.one;
             spawnedBoat.localRotation = Quaternion.identity;
@@ -378,10 +378,10 @@ public class StoreCard : MonoBehaviour
                 }
             }
 
-            if (data.skin.powers != null && data.skin.powers.Count > 0 && data.skin.powers[index: 0].type != BoatPower.Type.None)
+            if (data.skin.powers != null && data.skin.powers.Count > 0 && data.skin.powers[0].type != BoatPower.Type.None)
             {
                 powerDescription.gameObject.SetActive(true);
-                powerDescription.SetPower(newPower: data.skin.powers[index: 0]);
+                powerDescription.SetPower(data.skin.powers[0]);
             }
         }
     }
@@ -432,7 +432,7 @@ public class StoreCard : MonoBehaviour
             case ButtonType.Normal:
             {
                 // Falls back to a fixed label when the store has no localized price yet.
-                var p = The.purchaser.GetPrice(productID: data.purchaseIdAndroid);
+                var p = The.purchaser.GetPrice(data.purchaseIdAndroid);
                 if (p == null || p.Trim() == string.Empty)
                 {
                     p = "购买";
@@ -480,23 +480,22 @@ public class StoreCard : MonoBehaviour
         {
             case ButtonType.Normal:
             {
-                var purchaseIdAndroid = string.Empty;
-                purchaseIdAndroid = data.purchaseIdAndroid;
+                var purchaseIdAndroid = data.purchaseIdAndroid;
                 if (data.skin != null)
                 {
                     // Boats not flagged for real-money purchase get no action from this button.
                     if (data.skin.buyForRealCurrency)
                     {
-                        The.purchaser.BuyBoat(boatID: purchaseIdAndroid, bonusCoins: data.coins, data.gems, buttonHolder);
+                        The.purchaser.BuyBoat(purchaseIdAndroid, data.coins, data.gems, buttonHolder);
                     }
                 }
                 else if (data.removeAds)
                 {
-                    The.purchaser.BuyRemoveAds(bonusCoins: data.coins, data.gems, buttonHolder);
+                    The.purchaser.BuyRemoveAds(data.coins, data.gems, buttonHolder);
                 }
                 else if (data.consumable)
                 {
-                    The.purchaser.BuyConsumable(consumableID: purchaseIdAndroid, bonusCoins: data.coins, data.gems, gemSource: buttonHolder);
+                    The.purchaser.BuyConsumable(purchaseIdAndroid, data.coins, data.gems, buttonHolder);
                 }
 
                 break;
@@ -559,12 +558,12 @@ public class StoreCard : MonoBehaviour
 
     public void WatchAd()
     {
-        print(message: "system.out StoreCard WatchAd...............");
+        print("system.out StoreCard WatchAd...............");
 
         // Without a connection an error is shown and no reward is given.
         if (!The.guiControl.CheckInternetConnection())
         {
-            The.purchaser.ShowError(errorMessage: "Could not connect");
+            The.purchaser.ShowError("Could not connect");
 
             return;
         }
@@ -587,21 +586,20 @@ public class StoreCard : MonoBehaviour
     {
         // The stored value is read as a Windows file time, so it must have been saved in that
         // format; a value that is not a number makes long.Parse throw.
-        var lastGemsTime = long.Parse(s: PlayerPrefs.GetString(key: "lastGemsTime", defaultValue: "0"));
-        var endTime = new DateTime(ticks: lastGemsTime);
-        endTime = DateTime.FromFileTime(fileTime: lastGemsTime);
-        endTime = endTime.AddHours(value: data.offerWaitTimeHours);
+        var lastGemsTime = long.Parse(PlayerPrefs.GetString("lastGemsTime", "0"));
+        var endTime = DateTime.FromFileTime(lastGemsTime);
+        endTime = endTime.AddHours(data.offerWaitTimeHours);
 
-        while (DateTime.Now.CompareTo(value: endTime) < 0)
+        while (DateTime.Now.CompareTo(endTime) < 0)
         {
             // Shows the remaining time as hh:mm:ss, e.g. 1:05:09 left shows "01:05:09"; Hours
             // leaves out whole days.
-            timerText.text = endTime.Subtract(value: DateTime.Now).Hours.ToString(format: "00") + ":" + endTime.Subtract(value: DateTime.Now).Minutes.ToString(format: "00") + ":" + endTime.Subtract(value: DateTime.Now).Seconds.ToString(format: "00");
-            yield return new WaitForSecondsRealtime(seconds: 1);
+            timerText.text = endTime.Subtract(DateTime.Now).Hours.ToString("00") + ":" + endTime.Subtract(DateTime.Now).Minutes.ToString("00") + ":" + endTime.Subtract(DateTime.Now).Seconds.ToString("00");
+            yield return new WaitForSecondsRealtime(1);
         }
 
         // Clears the saved time once the wait is over, then Refresh updates the card.
-        PlayerPrefs.SetString(key: "lastGemsTime", value: "0");
+        PlayerPrefs.SetString("lastGemsTime", "0");
         Refresh();
     }
 }

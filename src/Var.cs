@@ -223,11 +223,11 @@ public class Var
         float power = 0;
         if (lvl < 50)
         {
-            power = (float)(10f * Mathf.Pow(lvl, 0.2f));
+            power = 10f * Mathf.Pow(lvl, 0.2f);
         }
         else
         {
-            power = (float)(10f * (Mathf.Pow(lvl, 0.15f) + 0.38f));
+            power = 10f * (Mathf.Pow(lvl, 0.15f) + 0.38f);
         }
 
         //increaces the max speed that you can reach via boost
