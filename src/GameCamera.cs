@@ -240,7 +240,7 @@ public class GameCamera : MonoBehaviour
     public void CreateEffect(GameEffect effect)
     {
         // Parented to the camera so the effect moves with the view.
-        GameEffect ge = Instantiate(effect, transform) as GameEffect;
+        GameEffect ge = Instantiate(effect, transform);
         ge.gameObject.SetActive(true);
         Audio.PlayClip(The.sound.confettiBurst);
     }

@@ -157,12 +157,12 @@ public class GenerateTrack : MonoBehaviour
         The.racingControl.racersSpawned = 0;
         // Alternates left and right so the three starting racers sit on opposite sides of the
         // track.
-        int sin = 1;
+        int side = 1;
         for (int i = 0; i < 3; i++)
         {
             GeneratePiece(flatPiece, false);
-            The.racingControl.GenerateRacer((endPoint / 2.5f) + new Vector3(-Var.trackWidth * sin / 4, 3, UnityEngine.Random.Range(-3, -.5f)));
-            sin *= -1;
+            The.racingControl.GenerateRacer((endPoint / 2.5f) + new Vector3(-Var.trackWidth * side / 4, 3, UnityEngine.Random.Range(-3, -.5f)));
+            side *= -1;
         }
 
         if (!Var.tutorialCompleted)
@@ -206,7 +206,7 @@ public class GenerateTrack : MonoBehaviour
             GeneratePiece(simpleJump);
         }
 
-        The.racingControl.GenerateRacer((endPoint / 2) + new Vector3(-Var.trackWidth * sin / 4, 3, UnityEngine.Random.Range(-3, -.5f)));
+        The.racingControl.GenerateRacer((endPoint / 2) + new Vector3(-Var.trackWidth * side / 4, 3, UnityEngine.Random.Range(-3, -.5f)));
         // Gives the first random piece a flat run after the opening jump.
         buffersNeeded = simpleJump.buffersNeeded;
 
@@ -233,9 +233,9 @@ public class GenerateTrack : MonoBehaviour
     void BatchChildren(GameObject parentObj)
     {
         List<GameObject> gameObjects = new List<GameObject>();
-        var groups = parentObj.GetComponentsInChildren<MeshRenderer>(true);
+        var renderers = parentObj.GetComponentsInChildren<MeshRenderer>(true);
 
-        foreach (var item in groups)
+        foreach (var item in renderers)
         {
             if (item.gameObject.isStatic)
             {
@@ -367,7 +367,7 @@ public class GenerateTrack : MonoBehaviour
     /// </summary>
     IEnumerator CoinJumpSequence()
     {
-        bool isColliding = true;
+        bool simulating = true;
         float fixedDelta = Time.fixedDeltaTime;
         Vector3 startPos = The.player.transform.position;
         Vector3 startSpeed = The.player.rb.velocity;
@@ -396,18 +396,18 @@ public class GenerateTrack : MonoBehaviour
 
         Vector3 limitPos = myPos;
         int limitAmount = 0;
-        float trackWidth = Var.trackWidth * 0.5f;
+        float halfTrackWidth = Var.trackWidth * 0.5f;
         bool isOffset = Rand.Bool(0.5f);
         bool isGenerated = false;
 
-        while (isColliding) {
+        while (simulating) {
             for (int i = 0; i < 10; i++) {
                 mySpeed += Physics.gravity * fixedDelta;
 
                 // Pushes the simulated path back toward the track when it passes half the track
                 // width on either side.
-                if (myPos.x < -trackWidth) mySpeed.x += 25 * fixedDelta;
-                if (myPos.x > trackWidth) mySpeed.x -= 25 * fixedDelta;
+                if (myPos.x < -halfTrackWidth) mySpeed.x += 25 * fixedDelta;
+                if (myPos.x > halfTrackWidth) mySpeed.x -= 25 * fixedDelta;
 
                 myPos += mySpeed * fixedDelta;
 
@@ -450,7 +450,7 @@ public class GenerateTrack : MonoBehaviour
 
                 // The arc ends when the path falls below height 2 while descending.
                 if (myPos.y < 2 && mySpeed.y < 0) {
-                    isColliding = false;
+                    simulating = false;
                     break;
                 }
             }
@@ -471,7 +471,7 @@ public class GenerateTrack : MonoBehaviour
             Cloud selectedCloud = currentlevel.clouds[Random.Range(0, currentlevel.clouds.Length)];
             if (selectedCloud == null) return;
 
-            float pitch = Random.Range(0.8f, 1.2f);
+            float scale = Random.Range(0.8f, 1.2f);
             float side = 1;
             if (Random.value > 0.5f) {
                 side = -1;
@@ -479,7 +479,7 @@ public class GenerateTrack : MonoBehaviour
 
             Cloud createdCloud = Instantiate(selectedCloud, new Vector3(Random.Range(20, 40) * side, Random.Range(40, 60), cloudTrigger), Quaternion.identity);
             createdCloud.transform.SetParent(cloudParent);
-            createdCloud.transform.localScale = new Vector3(side, 1, 1) * pitch;
+            createdCloud.transform.localScale = new Vector3(side, 1, 1) * scale;
             cloudTrigger += Random.Range(40, 70);
         }
     }

@@ -197,7 +197,7 @@ public class MenuScreen : MonoBehaviour {
 
 		// open previous menu
 
-		if ((bool)previousMenu)
+		if (previousMenu)
 			previousMenu.Open (true, false);
 	}
 
@@ -213,7 +213,7 @@ public class MenuScreen : MonoBehaviour {
 	public static MenuScreen Open (string targetMenuName, bool useAnimation = true)
 	{
 		var sc = GetByName (targetMenuName);
-		if ((bool)sc)
+		if (sc)
 			return Open (sc, useAnimation);
 		else
 			Debug.LogError ("Can't find menu screen " + targetMenuName);
@@ -297,7 +297,7 @@ public class MenuScreen : MonoBehaviour {
 	{
 		// forget current menu is has parent
 		// or if set
-		if ((bool)currentMenu && (bool)currentMenu.previousMenu)
+		if (currentMenu && currentMenu.previousMenu)
 			currentMenu = null;
 		
 		if (whipeCurrentMenu)

@@ -487,20 +487,19 @@ public class Purchaser : MonoBehaviour, IStoreListener
 
             #region DumbCode
 
-            decimal m_LocalizedPrice = args.purchasedProduct.metadata.localizedPrice;
-            double lp = decimal.ToDouble(m_LocalizedPrice);
-            string dc = args.purchasedProduct.metadata.isoCurrencyCode;
+            double unitPrice = decimal.ToDouble(args.purchasedProduct.metadata.localizedPrice);
+            string currencyCode = args.purchasedProduct.metadata.isoCurrencyCode;
 
-            Dictionary<string, object> dict = MiniJson.JsonDecode(args.purchasedProduct.receipt) as Dictionary<string, object>;
-            if (dict == null) return PurchaseProcessingResult.Complete;
-            string Payload = (string)dict["Payload"];
+            Dictionary<string, object> receiptDict = MiniJson.JsonDecode(args.purchasedProduct.receipt) as Dictionary<string, object>;
+            if (receiptDict == null) return PurchaseProcessingResult.Complete;
+            string Payload = (string)receiptDict["Payload"];
             string productId = args.purchasedProduct.definition.id;
 
-            Dictionary<string, object> dict1 = MiniJson.JsonDecode(Payload) as Dictionary<string, object>;
-            string json = (string)dict1["json"];
-            string signature = (string)dict1["signature"];
+            Dictionary<string, object> payloadDict = MiniJson.JsonDecode(Payload) as Dictionary<string, object>;
+            string json = (string)payloadDict["json"];
+            string signature = (string)payloadDict["signature"];
 
-            CompletedAndroidPurchase(productId, dc, 1, lp, json, signature);
+            CompletedAndroidPurchase(productId, currencyCode, 1, unitPrice, json, signature);
             #endregion
         }
         catch (Exception e)
@@ -514,7 +513,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
 
     public void UnlockBoughtBoat(ShipSkin skin, float price, string id)
     {
-        The.shopMenu.BuySkin(skin, (false));
+        The.shopMenu.BuySkin(skin, false);
 
         if (Var.tutorialCompleted && skin != null)
         {
