@@ -8,8 +8,4 @@ public static class Cheats
     public static bool godmode;
 
     public static bool noAds;
-
-    static Cheats()
-    {
-    }
 }

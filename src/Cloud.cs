@@ -7,10 +7,6 @@ public class Cloud : MonoBehaviour
 
     public Mesh[] randomMeshes;
 
-    public Cloud()
-    {
-    }
-
     /// <summary>
     /// Picks a random mesh if any are assigned. With none, the prefab's mesh is kept.
     /// </summary>
@@ -28,8 +24,7 @@ public class Cloud : MonoBehaviour
         // The height is recomputed every frame as the camera approaches. The cloud is destroyed
         // once it falls behind the camera.
         this.SetHeight();
-        Vector3 vector3 = base.transform.position;
-        if (vector3.z < The.gameCamera.transform.position.z)
+        if (base.transform.position.z < The.gameCamera.transform.position.z)
         {
             UnityEngine.Object.Destroy(base.gameObject);
         }

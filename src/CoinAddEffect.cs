@@ -9,10 +9,6 @@ public class CoinAddEffect : GameEffect
 
     public Text text;
 
-    public CoinAddEffect()
-    {
-    }
-
     public void FixedUpdate()
     {
         // Keeps the popup tracking the player on screen.

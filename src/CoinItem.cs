@@ -5,16 +5,12 @@ public class CoinItem : Item
 {
     private bool collected;
 
-    private UnityEngine.Coroutine distanceCollectingCoroutine;
+    private Coroutine distanceCollectingCoroutine;
 
     /// <summary>
     /// Three coins per pickup, or one when earningLevel is 1.
     /// </summary>
     private int amount = 3;
-
-    public CoinItem()
-    {
-    }
 
     public override void Collect()
     {
@@ -73,7 +69,7 @@ public class CoinItem : Item
         if (!this.collected && base.gameObject.activeInHierarchy)
         {
             The.gameLogic.allCoinsCollected = false;
-            UnityEngine.Debug.Log(string.Concat("Coin not collected! Pos: ", base.transform.position));
+            Debug.Log("Coin not collected! Pos: " + base.transform.position);
         }
     }
 

@@ -8,10 +8,6 @@ public class CurvedWorld : MonoBehaviour
 {
     public float curvature = 0.0003f;
 
-    public CurvedWorld()
-    {
-    }
-
     private void Awake()
     {
         // Curvature applies only in play mode. The editor gets 0.

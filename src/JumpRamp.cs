@@ -54,7 +54,7 @@ public class JumpRamp : MonoBehaviour {
 			// the centre.
 			distanceMultiplier = Mathf.Lerp (1, .3f, Mathf.Clamp01 (Mathf.Abs(transform.position.x - pawn.transform.position.x) / (.4f*width)));
 		}
-		float magnitude = (pawn.rb.velocity).magnitude;
+		float magnitude = pawn.rb.velocity.magnitude;
 		Vector3 vel = direction.rotation * new Vector3(0, 0, 1);
 		// Ramp scale stretches the launch direction before normalizing; only the speed magnitude
 		// is kept.

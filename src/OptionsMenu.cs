@@ -40,7 +40,7 @@ public class OptionsMenu : MenuScreen
         transform.Find("Popup/Contents/ButtonGroup/Restore purchases").gameObject.SetActive(false);
         transform.Find("Popup/Contents/ButtonGroup/EULA/Text").GetComponent<Text>().text = "隐私政策";
 
-        MonoBehaviour.print("system.out OptionsMenu Open.................");
+        print("system.out OptionsMenu Open.................");
 
         base.Open(useAnimation, setPreviousMenu);
 
